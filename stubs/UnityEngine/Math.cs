@@ -1,0 +1,244 @@
+// Stand-in for the Unity engine's math types (Vector2, Vector3, Quaternion, Mathf, Color, Ray,
+// Bounds, AnimationCurve): only the members the project calls. Not the engine; see README.md.
+using System;
+using System.Globalization;
+using N = System.Numerics;
+
+namespace UnityEngine
+{
+    [Serializable]
+    public struct Vector2
+    {
+        public float x, y;
+        public Vector2(float p_x, float p_y) { x = p_x; y = p_y; }
+        public static Vector2 zero => new Vector2(0, 0);
+        public static Vector2 up => new Vector2(0, 1);
+        public static Vector2 down => new Vector2(0, -1);
+        public static Vector2 left => new Vector2(-1, 0);
+        public static Vector2 right => new Vector2(1, 0);
+        public float magnitude => MathF.Sqrt(x * x + y * y);
+        public Vector2 normalized => magnitude > 1e-5f ? this / magnitude : zero;
+        public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
+        public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
+        public static Vector2 operator -(Vector2 a) => new Vector2(-a.x, -a.y);
+        public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
+        public static Vector2 operator *(float d, Vector2 a) => a * d;
+        public static Vector2 operator /(Vector2 a, float d) => new Vector2(a.x / d, a.y / d);
+        /// <summary>As in the engine, equality is approximate.</summary>
+        public static bool operator ==(Vector2 a, Vector2 b) => (a - b).magnitude < 1e-5f;
+        public static bool operator !=(Vector2 a, Vector2 b) => !(a == b);
+        public override bool Equals(object p_other) => p_other is Vector2 v && this == v;
+        public override int GetHashCode() => HashCode.Combine(x, y);
+        public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0);
+        public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
+        public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:0.00}, {1:0.00})", x, y);
+    }
+
+    [Serializable]
+    public struct Vector3
+    {
+        public float x, y, z;
+        public Vector3(float p_x, float p_y, float p_z) { x = p_x; y = p_y; z = p_z; }
+        public static Vector3 zero => new Vector3(0, 0, 0);
+        public static Vector3 one => new Vector3(1, 1, 1);
+        public static Vector3 up => new Vector3(0, 1, 0);
+        public static Vector3 down => new Vector3(0, -1, 0);
+        public static Vector3 forward => new Vector3(0, 0, 1);
+        public static Vector3 right => new Vector3(1, 0, 0);
+        public float sqrMagnitude => x * x + y * y + z * z;
+        public float magnitude => MathF.Sqrt(sqrMagnitude);
+        public Vector3 normalized => magnitude > 1e-5f ? this / magnitude : zero;
+        public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
+        public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
+        public static Vector3 operator -(Vector3 a) => new Vector3(-a.x, -a.y, -a.z);
+        public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
+        public static Vector3 operator *(float d, Vector3 a) => a * d;
+        public static Vector3 operator /(Vector3 a, float d) => new Vector3(a.x / d, a.y / d, a.z / d);
+        /// <summary>As in the engine, equality is approximate.</summary>
+        public static bool operator ==(Vector3 a, Vector3 b) => (a - b).sqrMagnitude < 1e-10f;
+        public static bool operator !=(Vector3 a, Vector3 b) => !(a == b);
+        public override bool Equals(object p_other) => p_other is Vector3 v && this == v;
+        public override int GetHashCode() => HashCode.Combine(x, y, z);
+        public static float Dot(Vector3 a, Vector3 b) => a.x * b.x + a.y * b.y + a.z * b.z;
+        public static Vector3 Cross(Vector3 a, Vector3 b) => new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
+        public static Vector3 Scale(Vector3 a, Vector3 b) => new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
+        public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
+        public static Vector3 Lerp(Vector3 a, Vector3 b, float t) { t = Mathf.Clamp01(t); return a + (b - a) * t; }
+        public static Vector3 ProjectOnPlane(Vector3 p_vector, Vector3 p_normal)
+        {
+            float sqr = p_normal.sqrMagnitude;
+            return sqr < 1e-10f ? p_vector : p_vector - p_normal * (Dot(p_vector, p_normal) / sqr);
+        }
+        /// <summary>Angle in degrees between two vectors, 0 to 180.</summary>
+        public static float Angle(Vector3 a, Vector3 b)
+        {
+            float d = MathF.Sqrt(a.sqrMagnitude * b.sqrMagnitude);
+            return d < 1e-15f ? 0f : MathF.Acos(Mathf.Clamp(Dot(a, b) / d, -1f, 1f)) * Mathf.Rad2Deg;
+        }
+        /// <summary>Turns a toward b by the fraction t of the angle between them, easing the length too.</summary>
+        public static Vector3 Slerp(Vector3 a, Vector3 b, float t)
+        {
+            t = Mathf.Clamp01(t);
+            float lenA = a.magnitude, lenB = b.magnitude;
+            if (lenA < 1e-5f || lenB < 1e-5f) return Lerp(a, b, t);
+            Vector3 na = a / lenA, nb = b / lenB;
+            float omega = MathF.Acos(Mathf.Clamp(Dot(na, nb), -1f, 1f));
+            Vector3 dir = omega < 1e-4f ? Lerp(na, nb, t).normalized
+                : (na * MathF.Sin((1 - t) * omega) + nb * MathF.Sin(t * omega)) / MathF.Sin(omega);
+            return dir * (lenA + (lenB - lenA) * t);
+        }
+        internal N.Vector3 ToNumerics() => new N.Vector3(x, y, z);
+        internal static Vector3 From(N.Vector3 v) => new Vector3(v.X, v.Y, v.Z);
+        public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:0.00}, {1:0.00}, {2:0.00})", x, y, z);
+    }
+
+    [Serializable]
+    public struct Quaternion
+    {
+        public float x, y, z, w;
+        public Quaternion(float p_x, float p_y, float p_z, float p_w) { x = p_x; y = p_y; z = p_z; w = p_w; }
+        public static Quaternion identity => new Quaternion(0, 0, 0, 1);
+        private N.Quaternion Numerics => new N.Quaternion(x, y, z, w);
+        private static Quaternion From(N.Quaternion q) => new Quaternion(q.X, q.Y, q.Z, q.W);
+
+        /// <summary>The engine's order: rotate about Z, then X, then Y.</summary>
+        public static Quaternion Euler(float p_x, float p_y, float p_z)
+        {
+            N.Quaternion Axis(N.Vector3 p_axis, float p_deg) => N.Quaternion.CreateFromAxisAngle(p_axis, p_deg * Mathf.Deg2Rad);
+            return From(Axis(N.Vector3.UnitY, p_y) * Axis(N.Vector3.UnitX, p_x) * Axis(N.Vector3.UnitZ, p_z));
+        }
+        public static Quaternion Euler(Vector3 p_euler) => Euler(p_euler.x, p_euler.y, p_euler.z);
+        public static Quaternion Inverse(Quaternion q) => From(N.Quaternion.Inverse(q.Numerics));
+        public static Quaternion Slerp(Quaternion a, Quaternion b, float t) => From(N.Quaternion.Slerp(a.Numerics, b.Numerics, Mathf.Clamp01(t)));
+        public static Quaternion operator *(Quaternion a, Quaternion b) => From(a.Numerics * b.Numerics);
+        public static Vector3 operator *(Quaternion q, Vector3 v) => Vector3.From(N.Vector3.Transform(v.ToNumerics(), q.Numerics));
+
+        /// <summary>Euler angles in the engine's order, each in 0..360.</summary>
+        public Vector3 eulerAngles
+        {
+            get
+            {
+                N.Matrix4x4 m = N.Matrix4x4.Transpose(N.Matrix4x4.CreateFromQuaternion(N.Quaternion.Normalize(Numerics)));
+                float sinX = Mathf.Clamp(-m.M23, -1f, 1f);
+                float ex = MathF.Asin(sinX), ey, ez;
+                if (MathF.Abs(sinX) < 0.9999f)
+                {
+                    ey = MathF.Atan2(m.M13, m.M33);
+                    ez = MathF.Atan2(m.M21, m.M22);
+                }
+                else
+                {
+                    ey = MathF.Atan2(-m.M31, m.M11);
+                    ez = 0f;
+                }
+                static float Wrap(float p_rad) { float d = p_rad * Mathf.Rad2Deg % 360f; return d < 0 ? d + 360f : d; }
+                return new Vector3(Wrap(ex), Wrap(ey), Wrap(ez));
+            }
+            set => this = Euler(value);
+        }
+        public override string ToString() => eulerAngles.ToString();
+    }
+
+    public static class Mathf
+    {
+        public const float Deg2Rad = MathF.PI / 180f;
+        public const float Rad2Deg = 180f / MathF.PI;
+        public static float Sin(float f) => MathF.Sin(f);
+        public static float Cos(float f) => MathF.Cos(f);
+        public static float Atan2(float y, float x) => MathF.Atan2(y, x);
+        public static float Sqrt(float f) => MathF.Sqrt(f);
+        public static float Abs(float f) => MathF.Abs(f);
+        public static float Round(float f) => MathF.Round(f, MidpointRounding.ToEven);
+        public static float Min(float a, float b) => a < b ? a : b;
+        public static float Max(float a, float b) => a > b ? a : b;
+        public static float Clamp(float p_value, float p_min, float p_max) => p_value < p_min ? p_min : p_value > p_max ? p_max : p_value;
+        public static int Clamp(int p_value, int p_min, int p_max) => p_value < p_min ? p_min : p_value > p_max ? p_max : p_value;
+        public static float Clamp01(float p_value) => Clamp(p_value, 0f, 1f);
+        public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
+        public static bool Approximately(float a, float b) => MathF.Abs(b - a) < MathF.Max(1e-6f * MathF.Max(MathF.Abs(a), MathF.Abs(b)), 1.1e-44f * 8);
+        /// <summary>Shortest signed difference from current to target, in degrees.</summary>
+        public static float DeltaAngle(float p_current, float p_target)
+        {
+            float delta = (p_target - p_current) % 360f;
+            if (delta < 0) delta += 360f;
+            return delta > 180f ? delta - 360f : delta;
+        }
+
+        /// <summary>
+        /// Critically damped spring toward the target, reaching it in about smoothTime seconds
+        /// without overshooting. Reads the frame's deltaTime.
+        /// </summary>
+        public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime)
+        {
+            float deltaTime = Time.deltaTime;
+            if (deltaTime <= 0f) return current;
+            smoothTime = Max(0.0001f, smoothTime);
+            float omega = 2f / smoothTime;
+            float k = omega * deltaTime;
+            float decay = 1f / (1f + k + 0.48f * k * k + 0.235f * k * k * k);
+            float change = current - target;
+            float temp = (currentVelocity + omega * change) * deltaTime;
+            currentVelocity = (currentVelocity - omega * temp) * decay;
+            float output = target + (change + temp) * decay;
+            // No overshoot: a step that passes the target stops on it.
+            if (target - current > 0f == output > target)
+            {
+                output = target;
+                currentVelocity = 0f;
+            }
+            return output;
+        }
+
+        public static float SmoothDampAngle(float current, float target, ref float currentVelocity, float smoothTime) =>
+            SmoothDamp(current, current + DeltaAngle(current, target), ref currentVelocity, smoothTime);
+    }
+
+    [Serializable]
+    public struct Color
+    {
+        public float r, g, b, a;
+        public Color(float p_r, float p_g, float p_b, float p_a = 1f) { r = p_r; g = p_g; b = p_b; a = p_a; }
+        public static Color black => new Color(0, 0, 0, 1);
+        public static Color clear => new Color(0, 0, 0, 0);
+        public static Color Lerp(Color a, Color b, float t)
+        {
+            t = Mathf.Clamp01(t);
+            return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
+        }
+    }
+
+    public struct Ray
+    {
+        public Vector3 origin;
+        public Vector3 direction;
+        public Ray(Vector3 p_origin, Vector3 p_direction) { origin = p_origin; direction = p_direction.normalized; }
+        public Vector3 GetPoint(float p_distance) => origin + direction * p_distance;
+    }
+
+    public struct Bounds
+    {
+        public Vector3 center;
+        public Vector3 extents;
+        public Bounds(Vector3 p_center, Vector3 p_size) { center = p_center; extents = p_size / 2f; }
+        public Vector3 size => extents * 2f;
+        public Vector3 min => center - extents;
+        public Vector3 max => center + extents;
+    }
+
+    [Serializable]
+    public struct Keyframe
+    {
+        public float time;
+        public float value;
+        public Keyframe(float p_time, float p_value) { time = p_time; value = p_value; }
+    }
+
+    /// <summary>A curve given by its keys, straight lines between them.</summary>
+    [Serializable]
+    public class AnimationCurve
+    {
+        public Keyframe[] keys = new Keyframe[0];
+        public AnimationCurve() { }
+        public AnimationCurve(params Keyframe[] p_keys) { keys = p_keys; }
+    }
+}
