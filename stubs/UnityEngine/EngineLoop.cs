@@ -38,6 +38,7 @@ namespace UnityEngine
             Resources.ClearCache();
             DG.Tweening.DOTween.KillAll();
             InputSystem.InputSystem.Reset();
+            AkSoundEngine.Reset();
         }
 
         public static void Frame(float p_deltaTime)

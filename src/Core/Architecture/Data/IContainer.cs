@@ -33,3 +33,5 @@ namespace ElleLia.Core.Architecture.Data
         IObjectContainer Player { get; }
     }
 }
+
+namespace ElleLia.Core.Data { }

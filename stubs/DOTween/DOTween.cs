@@ -1,0 +1,112 @@
+// Plain stand-in for the DOTween package (tweens advanced by the frame loop). Not the package;
+// see README.md.
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+namespace DG.Tweening
+{
+    public delegate void TweenCallback();
+    public delegate T DOGetter<out T>();
+    public delegate void DOSetter<in T>(T p_value);
+
+    public enum Ease { Linear, InQuad, OutQuad, InOutQuad }
+
+    /// <summary>Plays from its creation until it completes (onComplete, then onKill) or is killed (onKill).</summary>
+    public class Tween
+    {
+        public object target;
+        public TweenCallback onComplete;
+        public TweenCallback onKill;
+        internal Ease m_Ease;
+        internal float m_Duration;
+        internal float m_Elapsed;
+        internal DOSetter<float> m_Apply;
+
+        public void Kill()
+        {
+            if (DOTween.s_tweens.Remove(this)) onKill?.Invoke();
+        }
+
+        /// <summary>Sets the eased value; at the duration the end value, then completes.</summary>
+        internal void Step(float p_deltaTime)
+        {
+            m_Elapsed += p_deltaTime;
+            float t = m_Elapsed >= m_Duration - 1e-4f ? 1f : m_Elapsed / m_Duration;
+            m_Apply(m_Ease switch
+            {
+                Ease.InQuad => t * t,
+                Ease.OutQuad => t * (2f - t),
+                Ease.InOutQuad => t < 0.5f ? 2f * t * t : 1f - 2f * (1f - t) * (1f - t),
+                _ => t
+            });
+            if (t < 1f) return;
+            onComplete?.Invoke();
+            Kill();
+        }
+    }
+
+    public class Tweener : Tween { }
+
+    public static class DOTween
+    {
+        internal static readonly List<Tween> s_tweens = new List<Tween>();
+
+        /// <summary>A tween of a float from its value now to the end value, linear unless SetEase.</summary>
+        public static Tweener To(DOGetter<float> p_getter, DOSetter<float> p_setter, float p_endValue, float p_duration)
+        {
+            float start = p_getter();
+            var tween = new Tweener { m_Duration = p_duration, m_Apply = t => p_setter(start + (p_endValue - start) * t) };
+            s_tweens.Add(tween);
+            return tween;
+        }
+
+        /// <summary>Kills the tweens of that target; returns how many.</summary>
+        public static int Kill(object p_target)
+        {
+            Tween[] killed = s_tweens.Where(t => t.target == p_target).ToArray();
+            foreach (Tween tween in killed) tween.Kill();
+            return killed.Length;
+        }
+
+        public static void KillAll()
+        {
+            foreach (Tween tween in s_tweens.ToArray()) tween.Kill();
+        }
+
+        /// <summary>Advances the running tweens; one made or killed meanwhile waits or is skipped.</summary>
+        public static void Update(float p_deltaTime)
+        {
+            foreach (Tween tween in s_tweens.ToArray())
+            {
+                if (s_tweens.Contains(tween)) tween.Step(p_deltaTime);
+            }
+        }
+    }
+
+    public static class TweenExtensions
+    {
+        /// <summary>Tweens play at once; kept for the callers.</summary>
+        public static T Play<T>(this T p_tween) where T : Tween => p_tween;
+        public static T OnComplete<T>(this T p_tween, TweenCallback p_action) where T : Tween { p_tween.onComplete = p_action; return p_tween; }
+        public static T OnKill<T>(this T p_tween, TweenCallback p_action) where T : Tween { p_tween.onKill = p_action; return p_tween; }
+        public static T SetEase<T>(this T p_tween, Ease p_ease) where T : Tween { p_tween.m_Ease = p_ease; return p_tween; }
+    }
+
+    public static class ShortcutExtensions
+    {
+        public static Tweener DOLocalMoveY(this Transform p_target, float p_endValue, float p_duration) => On(p_target,
+            DOTween.To(() => p_target.localPosition.y, y => p_target.localPosition = new Vector3(p_target.localPosition.x, y, p_target.localPosition.z), p_endValue, p_duration));
+
+        public static Tweener DOFade(this CanvasGroup p_target, float p_endValue, float p_duration) =>
+            On(p_target, DOTween.To(() => p_target.alpha, a => p_target.alpha = a, p_endValue, p_duration));
+
+        public static int DOKill(this Component p_target) => DOTween.Kill(p_target);
+
+        private static Tweener On(object p_target, Tweener p_tween)
+        {
+            p_tween.target = p_target;
+            return p_tween;
+        }
+    }
+}

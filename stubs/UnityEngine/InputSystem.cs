@@ -1,0 +1,131 @@
+// Plain stand-in for the Unity Input System package: actions bound to keyboard and mouse controls
+// that the host drives. Not the package; see README.md.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine.InputSystem
+{
+    public struct InputBinding
+    {
+        [Flags]
+        public enum DisplayStringOptions { DontIncludeInteractions = 1 }
+    }
+
+    /// <summary>A float value read from its bindings, raising performed and canceled while enabled.</summary>
+    public class InputAction
+    {
+        private readonly List<Binding> _bindings = new List<Binding>();
+        private float _value;
+
+        public string name { get; }
+        public bool enabled { get; private set; }
+        public event Action<CallbackContext> performed;
+        public event Action<CallbackContext> canceled;
+
+        /// <summary>The binding is a control path such as "&lt;Keyboard&gt;/w" or "&lt;Mouse&gt;/delta/x".</summary>
+        public InputAction(string p_name, string p_binding = null)
+        {
+            name = p_name;
+            if (p_binding != null) _bindings.Add(new Binding { Positive = p_binding });
+        }
+
+        /// <summary>A "1DAxis": its value is Positive minus Negative, set by With.</summary>
+        public Binding AddCompositeBinding(string p_composite)
+        {
+            var binding = new Binding();
+            _bindings.Add(binding);
+            return binding;
+        }
+
+        /// <summary>Takes the value of the controls as they are, raising nothing.</summary>
+        public void Enable()
+        {
+            if (!InputSystem.s_actions.Contains(this)) InputSystem.s_actions.Add(this);
+            enabled = true;
+            _value = Read();
+        }
+
+        public void Disable()
+        {
+            InputSystem.s_actions.Remove(this);
+            enabled = false;
+            _value = 0f;
+        }
+
+        public T ReadValue<T>() where T : struct => (T)(object)_value;
+
+        /// <summary>Each binding's key names, "W" or "Q/E" for an axis, joined by " | ".</summary>
+        public string GetBindingDisplayString(InputBinding.DisplayStringOptions p_options = 0) =>
+            string.Join(" | ", _bindings.Select(b => b.Negative == null ? KeyName(b.Positive) : KeyName(b.Negative) + "/" + KeyName(b.Positive)));
+
+        /// <summary>The path's last part in capitalised words: "leftShift" gives "Left Shift".</summary>
+        private static string KeyName(string p_path) =>
+            string.Concat(p_path.Substring(p_path.LastIndexOf('/') + 1).Select((c, i) => i == 0 ? char.ToUpper(c).ToString() : char.IsUpper(c) ? " " + c : c.ToString()));
+
+        /// <summary>The binding whose value is the largest in size.</summary>
+        private float Read() => _bindings.Select(b => InputSystem.Read(b.Positive) - InputSystem.Read(b.Negative)).OrderByDescending(Math.Abs).FirstOrDefault();
+
+        /// <summary>Performed on a change to or between non-zero values, canceled on a change to 0.</summary>
+        internal void Refresh()
+        {
+            float previous = _value;
+            _value = Read();
+            if (_value == previous) return;
+            if (_value != 0f) performed?.Invoke(new CallbackContext(_value));
+            else canceled?.Invoke(new CallbackContext(_value));
+        }
+
+        public class Binding
+        {
+            public string Negative;
+            public string Positive;
+
+            /// <summary>Sets the "Negative" or "Positive" part.</summary>
+            public Binding With(string p_name, string p_path)
+            {
+                if (p_name == "Negative") Negative = p_path;
+                else Positive = p_path;
+                return this;
+            }
+        }
+
+        public readonly struct CallbackContext
+        {
+            private readonly float _value;
+            internal CallbackContext(float p_value) { _value = p_value; }
+            public T ReadValue<T>() where T : struct => (T)(object)_value;
+        }
+    }
+
+    /// <summary>The keyboard and mouse, as control paths the host sets.</summary>
+    public static class InputSystem
+    {
+        private static readonly Dictionary<string, float> s_controls = new Dictionary<string, float>();
+        internal static readonly List<InputAction> s_actions = new List<InputAction>();
+
+        public static void Press(string p_path) => SetControl(p_path, 1f);
+        public static void Release(string p_path) => SetControl(p_path, 0f);
+
+        /// <summary>Sets a control and at once updates the enabled actions, raising their events.</summary>
+        public static void SetControl(string p_path, float p_value)
+        {
+            s_controls[p_path] = p_value;
+            foreach (InputAction action in s_actions.ToArray()) action.Refresh();
+        }
+
+        internal static float Read(string p_path) => p_path != null && s_controls.TryGetValue(p_path, out float value) ? value : 0f;
+
+        /// <summary>The mouse stops: its delta controls go back to 0.</summary>
+        public static void EndFrame()
+        {
+            foreach (string path in s_controls.Keys.Where(p => p.StartsWith("<Mouse>/delta") && s_controls[p] != 0f).ToArray()) SetControl(path, 0f);
+        }
+
+        public static void Reset()
+        {
+            s_controls.Clear();
+            s_actions.Clear();
+        }
+    }
+}
