@@ -537,11 +537,10 @@ namespace ElleLia.VF.Movement.Logic
             }
 
             // Entering or leaving sprint toggles the screen effect. _isChangingSprint blocks type
-            // changes until the effect's OnComplete clears it.
+            // changes while the effect's transition runs, until its OnComplete clears it.
             if (_moveSpeed == MoveSpeed.Sprint || p_speed == MoveSpeed.Sprint)
             {
                 SetSprintEffect(p_speed == MoveSpeed.Sprint);
-                _isChangingSprint = true;
             }
             
             _moveSpeed = p_speed;
@@ -822,9 +821,9 @@ namespace ElleLia.VF.Movement.Logic
         private void PlayFootstep()
         {
             bool hitAny = false;
-            // Surface hits are scanned from last to first, and index 0 is never checked. The first
-            // configured surface switch found sets the sound switch.
-            for (int i = _surfaceCheckHits.Length - 1; i > 0; i--)
+            // Surface hits are scanned from last to first. The first configured surface switch
+            // found sets the sound switch.
+            for (int i = _surfaceCheckHits.Length - 1; i >= 0; i--)
             {
                 var surface = _surfaceCheckHits[i].transform.gameObject.GetComponent<ElleLia.VF.Terrain.Data.Surface>();
                 if (surface != null && surface.Config != null)
@@ -922,11 +921,13 @@ namespace ElleLia.VF.Movement.Logic
                     OnComplete = () => { _isChangingSprint = false; },
                 };
 
+                _isChangingSprint = true;
                 _postProcessingManager.SetOrEnqueueChromaticAberration(parameters);
             }
 
             else
             {
+                _isChangingSprint = false;
                 _postProcessingManager.ResetOrDequeueChromaticAberration(this);
             }
         }
