@@ -37,9 +37,6 @@ namespace Example
         #region Fields
         /// <summary>The host runs fixed frames of this length.</summary>
         public const float FrameTime = 0.02f;
-        public static readonly Vector3 LedgeTop = new Vector3(10, 6, -10);
-        public static readonly Vector3 SlopeTop = new Vector3(-10, 2, -10);
-        public static readonly Vector3 FloorPiece = new Vector3(0, 0, 25);
         #endregion
 
         #region Scene
@@ -137,9 +134,10 @@ namespace Example
         private void BuildLevel()
         {
             Box("Ground", "Ground", new Vector3(0, -0.5f, 0), new Vector3(40, 1, 40));
-            Box("Ledge", "Ground", LedgeTop + Vector3.down * 3, new Vector3(4, 6, 4));
-            Box("Steep Slope", "Ground", SlopeTop + Vector3.down * 2, new Vector3(6, 0.5f, 4)).transform.rotation = Quaternion.Euler(0, 0, 60);
-            Box("Wooden Floor", "Ground", FloorPiece + Vector3.down * 0.5f, new Vector3(10, 1, 10)).AddComponent<Surface>()
+            // The ledge's top is at y 6 around (10, -10); the slope, 60° steep, rises toward +x around (-10, -10).
+            Box("Ledge", "Ground", new Vector3(10, 3, -10), new Vector3(4, 6, 4));
+            Box("Steep Slope", "Ground", new Vector3(-10, 1.5f, -10), new Vector3(6, 0.5f, 4)).transform.rotation = Quaternion.Euler(0, 0, 60);
+            Box("Wooden Floor", "Ground", new Vector3(0, -0.5f, 25), new Vector3(10, 1, 10)).AddComponent<Surface>()
                 .SetField("_config", Resources.Load<SurfaceDataSO>("Terrain/Wood_Surface"));
 
             // Terrain west of the ground: grass (layer 0) to the south, dirt (layer 1) to the north.
@@ -154,8 +152,8 @@ namespace Example
             Box("Climb Bound", "World_Bounds", new Vector3(20.5f, 1, 0), new Vector3(1, 4, 40)).tag = "Climb_Bound";
             Box("Bound", "World_Bounds", new Vector3(0, 1, 30.5f), new Vector3(40, 4, 1));
 
-            Crate = Box("Crate", "Pushable", new Vector3(0, 0.5f, 8), Vector3.one).AddComponent<Rigidbody>();
-            KinematicCrate = Box("Kinematic Crate", "Pushable", new Vector3(3, 0.5f, 8), Vector3.one).AddComponent<Rigidbody>();
+            Crate = Box("Crate", "Pushable", new Vector3(6, 0.5f, 10), Vector3.one).AddComponent<Rigidbody>();
+            KinematicCrate = Box("Kinematic Crate", "Pushable", new Vector3(9, 0.5f, 10), Vector3.one).AddComponent<Rigidbody>();
             KinematicCrate.isKinematic = true;
         }
 
