@@ -110,9 +110,14 @@ namespace Tests
         [Fact]
         public void Jump_PaysStaminaRisesAndLands()
         {
+            float launch = 0;
+            _scene.Movement.OnJumped += () => launch = _scene.Movement.ForceVelocity.y;
             _scene.Frames(10);
             Tap("space");
-            _scene.Frames(15);
+            _scene.Frames(5);
+            Assert.Equal(0.6f - 0.05f, _scene.Movement.CameraHolder.localPosition.y, 2);
+            _scene.Frames(10);
+            Assert.Equal(Mathf.Sqrt(2 * 9.81f * 1.2f), launch, 3);
             var animator = _scene.Player.GetComponentInChildren<UnityEngine.Animator>();
 
             Assert.Equal(1, _scene.JumpedCount);

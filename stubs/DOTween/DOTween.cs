@@ -10,7 +10,7 @@ namespace DG.Tweening
     public delegate T DOGetter<out T>();
     public delegate void DOSetter<in T>(T p_value);
 
-    public enum Ease { Linear, InQuad, OutQuad, InOutQuad }
+    public enum Ease { Linear }
 
     /// <summary>Plays from its creation until it completes (onComplete, then onKill) or is killed (onKill).</summary>
     public class Tween
@@ -18,7 +18,6 @@ namespace DG.Tweening
         public object target;
         public TweenCallback onComplete;
         public TweenCallback onKill;
-        internal Ease m_Ease;
         internal float m_Duration;
         internal float m_Elapsed;
         internal DOSetter<float> m_Apply;
@@ -28,18 +27,12 @@ namespace DG.Tweening
             if (DOTween.s_tweens.Remove(this)) onKill?.Invoke();
         }
 
-        /// <summary>Sets the eased value; at the duration the end value, then completes.</summary>
+        /// <summary>Sets the value; at the duration the end value, then completes.</summary>
         internal void Step(float p_deltaTime)
         {
             m_Elapsed += p_deltaTime;
             float t = m_Elapsed >= m_Duration - 1e-4f ? 1f : m_Elapsed / m_Duration;
-            m_Apply(m_Ease switch
-            {
-                Ease.InQuad => t * t,
-                Ease.OutQuad => t * (2f - t),
-                Ease.InOutQuad => t < 0.5f ? 2f * t * t : 1f - 2f * (1f - t) * (1f - t),
-                _ => t
-            });
+            m_Apply(t);
             if (t < 1f) return;
             onComplete?.Invoke();
             Kill();
@@ -52,7 +45,7 @@ namespace DG.Tweening
     {
         internal static readonly List<Tween> s_tweens = new List<Tween>();
 
-        /// <summary>A tween of a float from its value now to the end value, linear unless SetEase.</summary>
+        /// <summary>A linear tween of a float from its value now to the end value.</summary>
         public static Tweener To(DOGetter<float> p_getter, DOSetter<float> p_setter, float p_endValue, float p_duration)
         {
             float start = p_getter();
@@ -90,7 +83,8 @@ namespace DG.Tweening
         public static T Play<T>(this T p_tween) where T : Tween => p_tween;
         public static T OnComplete<T>(this T p_tween, TweenCallback p_action) where T : Tween { p_tween.onComplete = p_action; return p_tween; }
         public static T OnKill<T>(this T p_tween, TweenCallback p_action) where T : Tween { p_tween.onKill = p_action; return p_tween; }
-        public static T SetEase<T>(this T p_tween, Ease p_ease) where T : Tween { p_tween.m_Ease = p_ease; return p_tween; }
+        /// <summary>Only linear easing is called for.</summary>
+        public static T SetEase<T>(this T p_tween, Ease p_ease) where T : Tween => p_tween;
     }
 
     public static class ShortcutExtensions

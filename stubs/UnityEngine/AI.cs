@@ -9,7 +9,6 @@ namespace UnityEngine.AI
     public struct NavMeshHit
     {
         public Vector3 position;
-        public float distance;
         public bool hit;
     }
 
@@ -33,7 +32,7 @@ namespace UnityEngine.AI
             RaycastHit top = Physics.CastAll(sourcePosition + Vector3.up * maxDistance, Vector3.down, 0f, 2f * maxDistance, Physics.DefaultRaycastLayers)
                 .Where(h => h.collider is not CharacterController && Vector3.Angle(h.normal, Vector3.up) <= 45f)
                 .OrderBy(h => Vector3.Distance(h.point, sourcePosition)).FirstOrDefault();
-            hit = new NavMeshHit { position = top.point, distance = Vector3.Distance(top.point, sourcePosition), hit = top.collider != null };
+            hit = new NavMeshHit { position = top.point, hit = top.collider != null };
             return hit.hit;
         }
     }
@@ -58,7 +57,6 @@ namespace UnityEngine.AI
         public bool isOnOffMeshLink => false;
         public OffMeshLinkData currentOffMeshLinkData => default;
         public NavMeshPathStatus pathStatus { get; private set; }
-        public Vector3 velocity { get; private set; }
 
         /// <summary>Set: a straight path to the nav mesh point under the value, or an invalid path. Get: the position without a path.</summary>
         public Vector3 destination
@@ -87,7 +85,6 @@ namespace UnityEngine.AI
         /// <summary>Steps toward the destination, facing the way; on reaching it, stands there and drops the path.</summary>
         internal void Simulate(float p_deltaTime)
         {
-            velocity = Vector3.zero;
             if (!enabled || isStopped || _destination == null || p_deltaTime <= 0f) return;
             Vector3 from = transform.position, to = _destination.Value, flat = new Vector3(to.x - from.x, 0f, to.z - from.z);
             if (flat.magnitude <= speed * p_deltaTime)
@@ -100,7 +97,6 @@ namespace UnityEngine.AI
                 transform.rotation = Quaternion.Euler(0f, Mathf.Atan2(flat.x, flat.z) * Mathf.Rad2Deg, 0f);
                 transform.position = OnMesh(from + flat.normalized * (speed * p_deltaTime));
             }
-            velocity = (transform.position - from) / p_deltaTime;
         }
 
         private Vector3 OnMesh(Vector3 p_position) => NavMesh.SamplePosition(p_position, out NavMeshHit hit, 1f, areaMask) ? hit.position : p_position;
