@@ -14,7 +14,6 @@ public static class AkSoundEngine
     public static IReadOnlyList<PostedEvent> Posted => s_posted;
 
     public static void SetSwitch(string p_group, string p_state, GameObject p_object) => Switches(p_object)[p_group] = p_state;
-    public static string GetSwitch(string p_group, GameObject p_object) => Switches(p_object).GetValueOrDefault(p_group);
 
     public static void PostEvent(string p_eventName, GameObject p_object) =>
         s_posted.Add(new PostedEvent(p_eventName, p_object.name, new Dictionary<string, string>(Switches(p_object))));
