@@ -67,7 +67,7 @@ namespace UnityEngine
             InputSystem.InputSystem.EndFrame();
         }
 
-        private static IEnumerable<MonoBehaviour> Live() => FindAll<MonoBehaviour>().Where(b => b.enabled && b.m_Awoken && s_objects.Contains(b.gameObject)).ToArray();
+        private static IEnumerable<MonoBehaviour> Live() => FindAll<MonoBehaviour>().Where(b => b.enabled && b.m_Awoken).ToArray();
 
         /// <summary>Calls the named method, public or not, declared anywhere in the behaviour's class chain.</summary>
         internal static void SendMessage(MonoBehaviour p_behaviour, string p_methodName, object p_value = null)
