@@ -67,7 +67,7 @@ namespace Example
                     if (!s_commands.TryGetValue(words[0].ToLowerInvariant(), out var command)) throw new ArgumentException("unknown command, type help");
                     command.Run(words.Skip(1).ToArray());
                 }
-                catch (Exception e) when (e is FormatException or IndexOutOfRangeException or ArgumentException or OverflowException)
+                catch (Exception e) when (e is FormatException or IndexOutOfRangeException or ArgumentException or OverflowException or System.IO.IOException)
                 {
                     Console.WriteLine("  error: " + e.Message);
                 }
