@@ -193,7 +193,7 @@ namespace Tests
         public void SaveAndLoad_RestorePositionPitchAndYaw()
         {
             _scene.Movement.AdjustFootPosition(new Vector3(-30, 0, -5));
-            _scene.Movement.OverrideRotationX(20);
+            _scene.Movement.OverrideRotationX(-20);
             _scene.Movement.OverrideRotationY(45);
             string path = System.IO.Path.GetTempFileName();
             _scene.Save.Save(path);
@@ -205,7 +205,7 @@ namespace Tests
             _scene.Save.Load(path);
 
             Assert.Equal(saved, _scene.Player.transform.position);
-            Assert.Equal(20f, _scene.Movement.CameraHolder.eulerAngles.x, 3);
+            Assert.Equal(340f, _scene.Movement.CameraHolder.eulerAngles.x, 3);
             Assert.Equal(45f, _scene.Player.transform.eulerAngles.y, 3);
         }
 

@@ -537,7 +537,7 @@ namespace ElleLia.VF.Movement.Logic
             }
 
             // Entering or leaving sprint toggles the screen effect. _isChangingSprint blocks type
-            // changes while the effect's transition runs, until its OnComplete clears it.
+            // changes while the effect's transition runs; its OnComplete or leaving sprint clears it.
             if (_moveSpeed == MoveSpeed.Sprint || p_speed == MoveSpeed.Sprint)
             {
                 SetSprintEffect(p_speed == MoveSpeed.Sprint);
@@ -688,11 +688,10 @@ namespace ElleLia.VF.Movement.Logic
 
         public void OverrideRotationX(float p_rotation)
         {
-            // Angles above 180 map to 360 - a. This keeps magnitude, not sign: 350 becomes 10, not
-            // -10.
+            // Angles above 180 map to a - 360: 350 becomes -10.
             if (p_rotation > 180)
             {
-                p_rotation = 360 - p_rotation;
+                p_rotation -= 360;
             }
             
             _rotationX = p_rotation;
@@ -713,7 +712,7 @@ namespace ElleLia.VF.Movement.Logic
         {
             if (p_rotation > 180)
             {
-                p_rotation = 360 - p_rotation;
+                p_rotation -= 360;
             }
             
             _rotationZ = p_rotation;
