@@ -173,11 +173,12 @@ namespace Tests
         [Fact]
         public void Entrance_FreezesDuringTheAnimationThenFreesAndReseedsTheRotation()
         {
+            _scene.Press("w");
             _scene.Entrance.Play();
             _scene.Frames(10);
             Assert.False(_scene.Movement.CharacterController.enabled);
             Assert.False(_scene.Input.IsLayoutEnabled(InputLayout.ControllerGameplayLayout));
-            _scene.Press("w");
+            _scene.Release("w");
             _scene.Player.transform.eulerAngles = new Vector3(0, 30, 0);
             _scene.Frames(50);
 

@@ -58,6 +58,7 @@ namespace UnityEngine
                 SendMessage(behaviour, "Start");
             }
 
+            InputSystem.InputSystem.Update();
             foreach (AI.NavMeshAgent agent in FindAll<AI.NavMeshAgent>()) agent.Simulate(p_deltaTime);
             DG.Tweening.DOTween.Update(p_deltaTime);
 

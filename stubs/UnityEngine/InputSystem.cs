@@ -38,19 +38,22 @@ namespace UnityEngine.InputSystem
             return binding;
         }
 
-        /// <summary>Takes the value of the controls as they are, raising nothing.</summary>
+        /// <summary>Starts from 0: a control still held is performed at the next input update.</summary>
         public void Enable()
         {
             if (!InputSystem.s_actions.Contains(this)) InputSystem.s_actions.Add(this);
             enabled = true;
-            _value = Read();
+            _value = 0f;
         }
 
+        /// <summary>Cancels the action if it is in progress.</summary>
         public void Disable()
         {
             InputSystem.s_actions.Remove(this);
             enabled = false;
+            if (_value == 0f) return;
             _value = 0f;
+            canceled?.Invoke(new CallbackContext(_value));
         }
 
         public T ReadValue<T>() where T : struct => (T)(object)_value;
@@ -111,6 +114,12 @@ namespace UnityEngine.InputSystem
         public static void SetControl(string p_path, float p_value)
         {
             s_controls[p_path] = p_value;
+            Update();
+        }
+
+        /// <summary>The input update before the frame's Update: each enabled action takes up the controls.</summary>
+        public static void Update()
+        {
             foreach (InputAction action in s_actions.ToArray()) action.Refresh();
         }
 

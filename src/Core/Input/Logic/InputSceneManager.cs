@@ -108,7 +108,7 @@ namespace ElleLia.Core.Input.Logic
         #region Layouts
         public bool IsLayoutEnabled(InputLayout p_layout) => !_disabledLayouts.Contains(p_layout);
 
-        /// <summary>A disabled layout's actions raise nothing, presses and releases alike.</summary>
+        /// <summary>A disabled layout's actions cancel what is held, then raise nothing until enabled.</summary>
         public void DisableLayout(InputLayout p_layout)
         {
             _disabledLayouts.Add(p_layout);
