@@ -196,7 +196,6 @@ namespace Example
             Ai.AddComponent<AnimatorObjectInstaller>();
             GameObject model = Child(Ai.transform, "Model", Vector3.zero).gameObject;
             model.AddComponent<UnityEngine.Animator>();
-            model.AddComponent<AnimationEventsReceiver>();
         }
 
         private static Transform Child(Transform p_parent, string p_name, Vector3 p_localPosition)
@@ -242,7 +241,7 @@ namespace Example
             ProjectContainer project = ProjectContainer.Instance;
             SceneContainer scene = project.CurrentScene;
             Movement = project.Player.GetElement<MovementPlayerManager>(false);
-            AiMovement = Ai.GetComponent<ObjectInstaller>().Container.GetElement<MovementAiManager>(false);
+            AiMovement = Ai.GetComponent<MovementAiInstaller>().AiManager;
             Input = scene.GetElement<IInputSceneManager>(false);
             TimeManager = project.GetElement<ITimeProjectManager>(false);
             PostProcessing = scene.GetElement<PostProcessingSceneManager>(false);

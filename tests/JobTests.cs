@@ -15,6 +15,15 @@ using Xunit;
 
 namespace Tests
 {
+    internal static class GameSceneKeys
+    {
+        internal static void Tap(this GameScene p_scene, string p_key)
+        {
+            p_scene.Press(p_key);
+            p_scene.Release(p_key);
+        }
+    }
+
     /// <summary>One test a job of jobs.md, through the example's scene and frames.</summary>
     public class JobTests
     {
@@ -24,12 +33,6 @@ namespace Tests
         {
             _scene.Press(p_key);
             _scene.Frames(p_frames);
-            _scene.Release(p_key);
-        }
-
-        private void Tap(string p_key)
-        {
-            _scene.Press(p_key);
             _scene.Release(p_key);
         }
 
@@ -57,7 +60,7 @@ namespace Tests
             _scene.Press("s");
             Assert.Equal(Vector2.zero, _scene.Movement.MoveInput);
             _scene.Release("s");
-            Tap("leftAlt");
+            _scene.Tap("leftAlt");
             _scene.Frames(40);
             Assert.Equal(MoveSpeed.Walk, _scene.Movement.Speed);
             Assert.Equal(4f * 0.4f, _scene.Movement.SpeedModifier, 2);
@@ -77,7 +80,7 @@ namespace Tests
             Assert.Equal(0.25f, _scene.PostProcessing.ChromaticAberration.Intensity, 3);
             Assert.Equal(1f, _scene.Player.GetComponentInChildren<UnityEngine.Animator>().GetFloat("SpeedZ"));
 
-            Tap("leftAlt");
+            _scene.Tap("leftAlt");
             Assert.Equal(MoveSpeed.Sprint, _scene.Movement.Speed);
             _scene.Release("leftShift");
             _scene.Frames(20);
@@ -88,7 +91,7 @@ namespace Tests
         [Fact]
         public void Crouch_ShrinksTheControllerLowersTheCameraAndStandsUpAgain()
         {
-            Tap("c");
+            _scene.Tap("c");
             _scene.Frames(20);
 
             Assert.Equal(MoveType.Crouch, _scene.Movement.Type);
@@ -99,7 +102,7 @@ namespace Tests
             Hold("w", 50);
             Assert.Equal(4f * 0.6f, _scene.Movement.SpeedModifier, 2);
 
-            Tap("c");
+            _scene.Tap("c");
             _scene.Frames(20);
             Assert.Equal(MoveType.Default, _scene.Movement.Type);
             Assert.Equal(2f, _scene.Movement.CharacterController.height, 3);
@@ -113,7 +116,7 @@ namespace Tests
             float launch = 0;
             _scene.Movement.OnJumped += () => launch = _scene.Movement.ForceVelocity.y;
             _scene.Frames(10);
-            Tap("space");
+            _scene.Tap("space");
             _scene.Frames(5);
             Assert.Equal(0.6f - 0.05f, _scene.Movement.CameraHolder.localPosition.y, 2);
             _scene.Frames(10);
@@ -277,12 +280,12 @@ namespace Tests
             _scene.Release("w");
             _scene.Frames(5);
             Assert.Equal("Press C to crouch", _scene.Notes.CurrentText);
-            Tap("c");
+            _scene.Tap("c");
             Assert.Equal("Press Space to jump", _scene.Notes.CurrentText);
             _scene.Frames(20);
-            Tap("space");
+            _scene.Tap("space");
             _scene.Frames(20);
-            Tap("space");
+            _scene.Tap("space");
             _scene.Frames(10);
             Assert.Null(_scene.Notes.CurrentNote);
         }

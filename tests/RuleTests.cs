@@ -13,12 +13,6 @@ namespace Tests
     {
         private readonly GameScene _scene = GameScene.Load();
 
-        private void Tap(string p_key)
-        {
-            _scene.Press(p_key);
-            _scene.Release(p_key);
-        }
-
         private void FramesUntil(System.Func<bool> p_condition)
         {
             for (int i = 0; i < 500 && !p_condition(); i++) _scene.Frames(1);
@@ -36,7 +30,7 @@ namespace Tests
             Assert.Equal(MoveSpeed.Default, _scene.Movement.Speed);
 
             _scene.Release("leftShift");
-            Tap("leftAlt");
+            _scene.Tap("leftAlt");
             _scene.Frames(1);
             Stamina(1.5f);
             _scene.Press("leftShift");
@@ -63,7 +57,7 @@ namespace Tests
             _scene.Release("w");
             _scene.Frames(20);
 
-            Tap("c");
+            _scene.Tap("c");
             Assert.Equal(MoveType.Crouch, _scene.Movement.Type);
         }
 
@@ -71,14 +65,14 @@ namespace Tests
         public void Crouch_RefusedInTheAirAndWhileAChangeRuns()
         {
             _scene.Frames(10);
-            Tap("space");
+            _scene.Tap("space");
             _scene.Frames(20);
-            Tap("c");
+            _scene.Tap("c");
             Assert.Equal(MoveType.Default, _scene.Movement.Type);
 
             _scene.Frames(80);
-            Tap("c");
-            Tap("c");
+            _scene.Tap("c");
+            _scene.Tap("c");
             Assert.Equal(MoveType.Crouch, _scene.Movement.Type);
             _scene.Movement.DisableCrouch();
             Assert.Equal(MoveType.Crouch, _scene.Movement.Type);
@@ -93,21 +87,21 @@ namespace Tests
         public void Jump_RefusedWithoutStaminaVetoedOrBeforeTheTimeout()
         {
             _scene.Stamina.RemoveValue(95);
-            Tap("space");
+            _scene.Tap("space");
             _scene.Frames(20);
             Assert.Equal(0, _scene.JumpedCount);
 
             Stamina(50);
             _scene.Movement.CanJumpDel += () => false;
-            Tap("space");
+            _scene.Tap("space");
             _scene.Frames(20);
             Assert.Equal(0, _scene.JumpedCount);
 
             _scene.Movement.CanJumpDel = null;
-            Tap("space");
+            _scene.Tap("space");
             _scene.Frames(20);
             FramesUntil(() => _scene.GroundedCount == 1);
-            Tap("space");
+            _scene.Tap("space");
             _scene.Frames(20);
             Assert.Equal(1, _scene.JumpedCount);
         }
@@ -118,7 +112,7 @@ namespace Tests
             _scene.Movement.AdjustFootPosition(new Vector3(-9.5f, 3, -10));
             _scene.Frames(2);
             float x = _scene.Player.transform.position.x;
-            Tap("space");
+            _scene.Tap("space");
             _scene.Frames(10);
 
             Assert.True(_scene.Player.transform.position.x < x - 0.5f);
@@ -131,7 +125,7 @@ namespace Tests
             float impactSpeed = 0;
             _scene.Movement.OnFall += _ => impactSpeed = -_scene.Movement.ForceVelocity.y;
             _scene.Frames(10);
-            Tap("space");
+            _scene.Tap("space");
             _scene.Frames(80);
             Assert.Empty(_scene.FallDamages);
 

@@ -19,7 +19,6 @@ namespace UnityEngine.InputSystem
         private float _value;
 
         public string name { get; }
-        public bool enabled { get; private set; }
         public event Action<CallbackContext> performed;
         public event Action<CallbackContext> canceled;
 
@@ -42,7 +41,6 @@ namespace UnityEngine.InputSystem
         public void Enable()
         {
             if (!InputSystem.s_actions.Contains(this)) InputSystem.s_actions.Add(this);
-            enabled = true;
             _value = 0f;
         }
 
@@ -50,7 +48,6 @@ namespace UnityEngine.InputSystem
         public void Disable()
         {
             InputSystem.s_actions.Remove(this);
-            enabled = false;
             if (_value == 0f) return;
             _value = 0f;
             canceled?.Invoke(new CallbackContext(_value));

@@ -22,7 +22,6 @@ namespace UnityEngine
         public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
         public static Vector2 operator -(Vector2 a) => new Vector2(-a.x, -a.y);
         public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
-        public static Vector2 operator *(float d, Vector2 a) => a * d;
         public static Vector2 operator /(Vector2 a, float d) => new Vector2(a.x / d, a.y / d);
         /// <summary>As in the engine, equality is approximate.</summary>
         public static bool operator ==(Vector2 a, Vector2 b) => (a - b).magnitude < 1e-5f;
@@ -30,8 +29,6 @@ namespace UnityEngine
         public override bool Equals(object p_other) => p_other is Vector2 v && this == v;
         public override int GetHashCode() => HashCode.Combine(x, y);
         public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0);
-        public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
-        public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:0.00}, {1:0.00})", x, y);
     }
 
     [Serializable]
@@ -55,7 +52,7 @@ namespace UnityEngine
         public static Vector3 operator *(float d, Vector3 a) => a * d;
         public static Vector3 operator /(Vector3 a, float d) => new Vector3(a.x / d, a.y / d, a.z / d);
         /// <summary>As in the engine, equality is approximate.</summary>
-        public static bool operator ==(Vector3 a, Vector3 b) => (a - b).sqrMagnitude < 1e-10f;
+        public static bool operator ==(Vector3 a, Vector3 b) => (a - b).magnitude < 1e-6f;
         public static bool operator !=(Vector3 a, Vector3 b) => !(a == b);
         public override bool Equals(object p_other) => p_other is Vector3 v && this == v;
         public override int GetHashCode() => HashCode.Combine(x, y, z);
@@ -67,11 +64,11 @@ namespace UnityEngine
             float sqr = p_normal.sqrMagnitude;
             return sqr < 1e-10f ? p_vector : p_vector - p_normal * (Dot(p_vector, p_normal) / sqr);
         }
-        /// <summary>Angle in degrees between two vectors, 0 to 180.</summary>
+        /// <summary>Angle in degrees between two vectors, 0 to 180, from the lengths of their cross and dot products; 0 for a zero vector.</summary>
         public static float Angle(Vector3 a, Vector3 b)
         {
-            float d = MathF.Sqrt(a.sqrMagnitude * b.sqrMagnitude);
-            return d < 1e-15f ? 0f : MathF.Acos(Mathf.Clamp(Dot(a, b) / d, -1f, 1f)) * Mathf.Rad2Deg;
+            var cross = new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
+            return MathF.Atan2(cross.magnitude, Dot(a, b)) * Mathf.Rad2Deg;
         }
         /// <summary>Turns a toward b by the fraction t of the angle between them, easing the length too.</summary>
         public static Vector3 Slerp(Vector3 a, Vector3 b, float t)
@@ -132,9 +129,7 @@ namespace UnityEngine
                 static float Wrap(float p_rad) { float d = p_rad * Mathf.Rad2Deg % 360f; return d < 0 ? d + 360f : d; }
                 return new Vector3(Wrap(ex), Wrap(ey), Wrap(ez));
             }
-            set => this = Euler(value);
         }
-        public override string ToString() => eulerAngles.ToString();
     }
 
     public static class Mathf
@@ -152,7 +147,8 @@ namespace UnityEngine
         public static int Clamp(int p_value, int p_min, int p_max) => p_value < p_min ? p_min : p_value > p_max ? p_max : p_value;
         public static float Clamp01(float p_value) => Clamp(p_value, 0f, 1f);
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
-        public static bool Approximately(float a, float b) => MathF.Abs(b - a) < MathF.Max(1e-6f * MathF.Max(MathF.Abs(a), MathF.Abs(b)), 1.1e-44f * 8);
+        /// <summary>Equal to five significant figures, or within 1e-5 of each other near zero.</summary>
+        public static bool Approximately(float a, float b) => MathF.Abs(a - b) <= 1e-5f * MathF.Max(1f, MathF.Max(MathF.Abs(a), MathF.Abs(b)));
         /// <summary>Shortest signed difference from current to target, in degrees.</summary>
         public static float DeltaAngle(float p_current, float p_target)
         {
@@ -162,28 +158,25 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Critically damped spring toward the target, reaching it in about smoothTime seconds
-        /// without overshooting. Reads the frame's deltaTime.
+        /// Moves current toward target as a critically damped spring whose time constant is half of
+        /// smoothTime, over the frame's deltaTime; currentVelocity carries the spring's speed between
+        /// frames. The step is the spring's exact solution: offset and velocity decay by e^(-omega dt).
         /// </summary>
         public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime)
         {
             float deltaTime = Time.deltaTime;
             if (deltaTime <= 0f) return current;
-            smoothTime = Max(0.0001f, smoothTime);
-            float omega = 2f / smoothTime;
-            float k = omega * deltaTime;
-            float decay = 1f / (1f + k + 0.48f * k * k + 0.235f * k * k * k);
-            float change = current - target;
-            float temp = (currentVelocity + omega * change) * deltaTime;
-            currentVelocity = (currentVelocity - omega * temp) * decay;
-            float output = target + (change + temp) * decay;
-            // No overshoot: a step that passes the target stops on it.
-            if (target - current > 0f == output > target)
+            if (smoothTime <= 0f)
             {
-                output = target;
                 currentVelocity = 0f;
+                return target;
             }
-            return output;
+            float omega = 2f / smoothTime;
+            float offset = current - target;
+            float drift = currentVelocity + omega * offset;
+            float decay = MathF.Exp(-omega * deltaTime);
+            currentVelocity = (currentVelocity - omega * drift * deltaTime) * decay;
+            return target + (offset + drift * deltaTime) * decay;
         }
 
         public static float SmoothDampAngle(float current, float target, ref float currentVelocity, float smoothTime) =>
@@ -210,7 +203,6 @@ namespace UnityEngine
         public Vector3 center;
         public Vector3 extents;
         public Bounds(Vector3 p_center, Vector3 p_size) { center = p_center; extents = p_size / 2f; }
-        public Vector3 size => extents * 2f;
         public Vector3 min => center - extents;
     }
 
@@ -219,7 +211,6 @@ namespace UnityEngine
     {
         public float time;
         public float value;
-        public Keyframe(float p_time, float p_value) { time = p_time; value = p_value; }
     }
 
     /// <summary>A curve given by its keys, straight lines between them.</summary>
@@ -227,7 +218,5 @@ namespace UnityEngine
     public class AnimationCurve
     {
         public Keyframe[] keys = new Keyframe[0];
-        public AnimationCurve() { }
-        public AnimationCurve(params Keyframe[] p_keys) { keys = p_keys; }
     }
 }

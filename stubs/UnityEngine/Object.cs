@@ -26,7 +26,6 @@ namespace UnityEngine
 
     public class ScriptableObject : Object
     {
-        public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
         public static ScriptableObject CreateInstance(Type p_type) => (ScriptableObject)Activator.CreateInstance(p_type, true);
     }
 
@@ -36,8 +35,6 @@ namespace UnityEngine
         public Transform transform { get; }
         public int layer;
         public string tag = "Untagged";
-        public GameObject gameObject => this;
-        internal IReadOnlyList<Component> Components => _components;
 
         /// <summary>A RectTransform among the types takes the place of the Transform, as for UI objects.</summary>
         public GameObject(string p_name = "GameObject", params Type[] p_components)
@@ -56,7 +53,7 @@ namespace UnityEngine
         {
             foreach (RequireComponent required in p_type.GetCustomAttributes<RequireComponent>(true))
             {
-                if (GetComponent(required.m_Type) == null) AddComponent(required.m_Type);
+                if (GetComponent(required.ComponentType) == null) AddComponent(required.ComponentType);
             }
             var component = (Component)Activator.CreateInstance(p_type, true);
             Attach(component);
@@ -102,7 +99,6 @@ namespace UnityEngine
         public override string name { get => gameObject.name; set => gameObject.name = value; }
         public string tag { get => gameObject.tag; set => gameObject.tag = value; }
         public T GetComponent<T>() => gameObject.GetComponent<T>();
-        public T GetComponentInChildren<T>() => gameObject.GetComponentInChildren<T>();
     }
 
     public class Behaviour : Component
@@ -186,8 +182,8 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
     public class RequireComponent : Attribute
     {
-        public readonly Type m_Type;
-        public RequireComponent(Type p_type) { m_Type = p_type; }
+        public readonly Type ComponentType;
+        public RequireComponent(Type p_type) { ComponentType = p_type; }
     }
     #endregion
 
@@ -199,9 +195,7 @@ namespace UnityEngine
 
     public static class Debug
     {
-        /// <summary>Where logged messages go; the host may point it elsewhere.</summary>
-        public static Action<object> Logger = p_message => Console.WriteLine("[log] " + p_message);
-        public static void Log(object p_message) => Logger?.Invoke(p_message);
+        public static void Log(object p_message) => Console.WriteLine("[log] " + p_message);
     }
 
     public enum CursorLockMode { None, Locked, Confined }

@@ -228,7 +228,7 @@ namespace UnityEngine
         public Vector3 moveDirection;
     }
 
-    public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
+    public enum ForceMode { Impulse }
 
     /// <summary>A body's velocity and mass; nothing moves it.</summary>
     public class Rigidbody : Component
@@ -237,13 +237,8 @@ namespace UnityEngine
         public float mass = 1f;
         public Vector3 velocity;
 
-        public void AddForce(Vector3 p_force, ForceMode p_mode = ForceMode.Force) => velocity += p_mode switch
-        {
-            ForceMode.Impulse => p_force / mass,
-            ForceMode.VelocityChange => p_force,
-            ForceMode.Force => p_force / mass * Time.deltaTime,
-            _ => p_force * Time.deltaTime,
-        };
+        /// <summary>An impulse: the velocity changes by the force over the mass.</summary>
+        public void AddForce(Vector3 p_force, ForceMode p_mode) => velocity += p_force / mass;
     }
 
     public struct RaycastHit

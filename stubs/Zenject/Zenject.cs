@@ -33,7 +33,6 @@ namespace Zenject
         }
 
         public void BindInstance<T>(T p_instance) => Bind<T>().FromInstance(p_instance);
-        public T Resolve<T>() => (T)Resolve(typeof(T));
 
         internal bool HasBinding(Type p_type) => _bindings.Any(b => b.m_Contract == p_type);
 

@@ -20,8 +20,6 @@ namespace ElleLia.Core.Architecture.Logic
         private SceneContainer _scene;
         #endregion
 
-        public ISceneContainer Scene => _scene;
-
         public override void InstallBindings()
         {
             _scene = new SceneContainer(ProjectContainer.Instance);

@@ -26,8 +26,6 @@ namespace ElleLia.Core.Architecture.Logic
         private ObjectContainer _container;
         #endregion
 
-        public IObjectContainer Container => _container;
-
         #region Engine Messages
         private void Awake()
         {
