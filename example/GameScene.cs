@@ -98,7 +98,7 @@ namespace Example
         /// <summary>The engine firing an animation event of the AI's animator.</summary>
         public void AiAnimationEvent(string p_name) => Ai.GetComponentInChildren<UnityEngine.Animator>().gameObject.SendMessage("AnimEvent", p_name);
 
-        public T Panel<T>() where T : PanelController => Hud.Controllers.Find(c => c is T) as T;
+        public T Panel<T>() where T : PanelController => Hud.Controllers.Find(p_controller => p_controller is T) as T;
         #endregion
 
         #region Building
@@ -231,7 +231,7 @@ namespace Example
         private static PanelElement Element(params (string Key, Component Component)[] p_references)
         {
             PanelElement element = UiObject("Panel Element").AddComponent<PanelElement>();
-            return element.SetField("_references", Array.ConvertAll(p_references, r => new PanelElement.Reference { Key = r.Key, Component = r.Component }));
+            return element.SetField("_references", Array.ConvertAll(p_references, p_reference => new PanelElement.Reference { Key = p_reference.Key, Component = p_reference.Component }));
         }
         #endregion
 

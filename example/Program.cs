@@ -15,45 +15,45 @@ namespace Example
 {
     public static class Program
     {
-        private static GameScene s_scene;
-        private static int s_soundsShown;
+        private static GameScene _scene;
+        private static int _soundsShown;
 
-        private static readonly Dictionary<string, (string Usage, Action<string[]> Run)> s_commands = new Dictionary<string, (string, Action<string[]>)>
+        private static readonly Dictionary<string, (string Usage, Action<string[]> Run)> _commands = new Dictionary<string, (string, Action<string[]>)>
         {
-            ["press"] = ("press <key>: hold a key (w a s d space c leftShift leftAlt q e)", a => s_scene.Press(a[0])),
-            ["release"] = ("release <key>", a => s_scene.Release(a[0])),
-            ["mouse"] = ("mouse <dx> <dy>: mouse movement in the next frame", a => s_scene.Mouse(F(a, 0), F(a, 1))),
-            ["lean"] = ("lean <axis>: -1 left, 0, 1 right", a => s_scene.Lean(F(a, 0))),
-            ["frames"] = ("frames <n>: run n frames of " + GameScene.FrameTime + " s", a => s_scene.Frames(int.Parse(a[0]))),
+            ["press"] = ("press <key>: hold a key (w a s d space c leftShift leftAlt q e)", p_args => _scene.Press(p_args[0])),
+            ["release"] = ("release <key>", p_args => _scene.Release(p_args[0])),
+            ["mouse"] = ("mouse <dx> <dy>: mouse movement in the next frame", p_args => _scene.Mouse(F(p_args, 0), F(p_args, 1))),
+            ["lean"] = ("lean <axis>: -1 left, 0, 1 right", p_args => _scene.Lean(F(p_args, 0))),
+            ["frames"] = ("frames <n>: run n frames of " + GameScene.FrameTime + " s", p_args => _scene.Frames(int.Parse(p_args[0]))),
             ["state"] = ("state: print the state", _ => PrintState()),
             ["ai"] = ("ai moveto|direction|rotateto|rotatetointime|position x y z, ai rotation <yaw>, ai walk|run|sprint|pause|resume|stop, ai interrupt <s>, ai event <name>", Ai),
-            ["freeze"] = ("freeze on|off", a => s_scene.Movement.ToggleFreeze(On(a))),
-            ["adjustfoot"] = ("adjustfoot x y z: put the feet on the ground under the point", a => s_scene.Movement.AdjustFootPosition(V(a, 0))),
-            ["setfoot"] = ("setfoot x y z: put the animator's foot reference on the point", a => s_scene.Movement.SetFootPosition(V(a, 0))),
-            ["rotx"] = ("rotx <deg>: override the camera pitch", a => s_scene.Movement.OverrideRotationX(F(a, 0))),
-            ["roty"] = ("roty <deg>: override the body yaw", a => s_scene.Movement.OverrideRotationY(F(a, 0))),
-            ["rotz"] = ("rotz <deg>: override the camera roll", a => s_scene.Movement.OverrideRotationZ(F(a, 0))),
-            ["sprinteffect"] = ("sprinteffect on|off", a => s_scene.Movement.SetSprintEffectActivity(On(a))),
-            ["sensitivity"] = ("sensitivity <factor>: mouse sensitivity", a => s_scene.Movement.SetMouseSensitivity(F(a, 0))),
-            ["invert"] = ("invert on|off: invert the mouse Y", a => s_scene.Movement.SetMouseYInvert(On(a))),
-            ["disablesprint"] = ("disablesprint", _ => s_scene.Movement.DisableSprint()),
-            ["disablecrouch"] = ("disablecrouch", _ => s_scene.Movement.DisableCrouch()),
-            ["reset"] = ("reset: reset the player's speed and bob", _ => s_scene.Movement.Reset()),
-            ["resetforcey"] = ("resetforcey", _ => s_scene.Movement.ResetForceYVelocity()),
-            ["composite"] = ("composite on|off: arms sway and bob", a => s_scene.Movement.DisableComposite = !On(a)),
+            ["freeze"] = ("freeze on|off", p_args => _scene.Movement.ToggleFreeze(On(p_args))),
+            ["adjustfoot"] = ("adjustfoot x y z: put the feet on the ground under the point", p_args => _scene.Movement.AdjustFootPosition(V(p_args, 0))),
+            ["setfoot"] = ("setfoot x y z: put the animator's foot reference on the point", p_args => _scene.Movement.SetFootPosition(V(p_args, 0))),
+            ["rotx"] = ("rotx <deg>: override the camera pitch", p_args => _scene.Movement.OverrideRotationX(F(p_args, 0))),
+            ["roty"] = ("roty <deg>: override the body yaw", p_args => _scene.Movement.OverrideRotationY(F(p_args, 0))),
+            ["rotz"] = ("rotz <deg>: override the camera roll", p_args => _scene.Movement.OverrideRotationZ(F(p_args, 0))),
+            ["sprinteffect"] = ("sprinteffect on|off", p_args => _scene.Movement.SetSprintEffectActivity(On(p_args))),
+            ["sensitivity"] = ("sensitivity <factor>: mouse sensitivity", p_args => _scene.Movement.SetMouseSensitivity(F(p_args, 0))),
+            ["invert"] = ("invert on|off: invert the mouse Y", p_args => _scene.Movement.SetMouseYInvert(On(p_args))),
+            ["disablesprint"] = ("disablesprint", _ => _scene.Movement.DisableSprint()),
+            ["disablecrouch"] = ("disablecrouch", _ => _scene.Movement.DisableCrouch()),
+            ["reset"] = ("reset: reset the player's speed and bob", _ => _scene.Movement.Reset()),
+            ["resetforcey"] = ("resetforcey", _ => _scene.Movement.ResetForceYVelocity()),
+            ["composite"] = ("composite on|off: arms sway and bob", p_args => _scene.Movement.DisableComposite = !On(p_args)),
             ["cannot"] = ("cannot rotate|sway|lean|jump: veto it from now on", Veto),
-            ["timemode"] = ("timemode None|Normal", a => s_scene.TimeManager.CurrentTimeMode = Enum.Parse<TimeMode>(a[0], true)),
-            ["menu"] = ("menu on|off: the menu input layout", a => Layout(ElleLia.Core.Input.Logic.InputLayout.ControllerMenuLayout, On(a))),
-            ["entrance"] = ("entrance: play the tutorial entrance", _ => s_scene.Entrance.Play()),
-            ["save"] = ("save <file>", a => s_scene.Save.Save(a[0])),
-            ["load"] = ("load <file>", a => s_scene.Save.Load(a[0])),
-            ["echo"] = ("echo <text>", a => Console.WriteLine(string.Join(" ", a))),
-            ["help"] = ("help", _ => { foreach (var c in s_commands.Values) Console.WriteLine("  " + c.Usage); }),
+            ["timemode"] = ("timemode None|Normal", p_args => _scene.TimeManager.CurrentTimeMode = Enum.Parse<TimeMode>(p_args[0], true)),
+            ["menu"] = ("menu on|off: the menu input layout", p_args => Layout(ElleLia.Core.Input.Logic.InputLayout.ControllerMenuLayout, On(p_args))),
+            ["entrance"] = ("entrance: play the tutorial entrance", _ => _scene.Entrance.Play()),
+            ["save"] = ("save <file>", p_args => _scene.Save.Save(p_args[0])),
+            ["load"] = ("load <file>", p_args => _scene.Save.Load(p_args[0])),
+            ["echo"] = ("echo <text>", p_args => Console.WriteLine(string.Join(" ", p_args))),
+            ["help"] = ("help", _ => { foreach (var c in _commands.Values) Console.WriteLine("  " + c.Usage); }),
         };
 
         public static void Main()
         {
-            s_scene = GameScene.Load();
+            _scene = GameScene.Load();
             Console.WriteLine("Scene loaded. Type help for the commands.");
             string line;
             while ((line = Console.ReadLine()) != null)
@@ -64,7 +64,7 @@ namespace Example
                 Console.WriteLine("> " + line.Trim());
                 try
                 {
-                    if (!s_commands.TryGetValue(words[0].ToLowerInvariant(), out var command)) throw new ArgumentException("unknown command, type help");
+                    if (!_commands.TryGetValue(words[0].ToLowerInvariant(), out var command)) throw new ArgumentException("unknown command, type help");
                     command.Run(words.Skip(1).ToArray());
                 }
                 catch (Exception e) when (e is FormatException or IndexOutOfRangeException or ArgumentException or OverflowException or System.IO.IOException)
@@ -77,7 +77,7 @@ namespace Example
         #region Commands
         private static void Ai(string[] p_args)
         {
-            var ai = s_scene.AiMovement;
+            var ai = _scene.AiMovement;
             switch (p_args[0])
             {
                 case "moveto": ai.MoveTo(V(p_args, 1)); break;
@@ -93,14 +93,14 @@ namespace Example
                 case "resume": ai.Resume(); break;
                 case "stop": ai.Stop(); break;
                 case "interrupt": ai.Interrupt(F(p_args, 1)); break;
-                case "event": s_scene.AiAnimationEvent(p_args[1]); break;
+                case "event": _scene.AiAnimationEvent(p_args[1]); break;
                 default: throw new ArgumentException("unknown ai call " + p_args[0]);
             }
         }
 
         private static void Veto(string[] p_args)
         {
-            var movement = s_scene.Movement;
+            var movement = _scene.Movement;
             switch (p_args[0])
             {
                 case "rotate": movement.CanRotateCamera += () => false; break;
@@ -113,8 +113,8 @@ namespace Example
 
         private static void Layout(ElleLia.Core.Input.Logic.InputLayout p_layout, bool p_on)
         {
-            if (p_on) s_scene.Input.EnableLayout(p_layout);
-            else s_scene.Input.DisableLayout(p_layout);
+            if (p_on) _scene.Input.EnableLayout(p_layout);
+            else _scene.Input.DisableLayout(p_layout);
         }
 
         private static float F(string[] p_args, int p_index) => float.Parse(p_args[p_index], CultureInfo.InvariantCulture);
@@ -128,7 +128,7 @@ namespace Example
 
         private static void PrintState()
         {
-            GameScene scene = s_scene;
+            GameScene scene = _scene;
             var movement = scene.Movement;
             var ai = scene.AiMovement;
             var bounds = scene.Panel<WorldBoundsUIController>();
@@ -147,11 +147,11 @@ namespace Example
                 $"pointer alpha {N(GameObject.Find("Stamina Pointer").GetComponent<CanvasGroup>().alpha)}, " +
                 $"world bounds \"{GameObject.Find("World Bounds Text").GetComponent<TextMeshProUGUI>().text}\" shown {bounds.IsShown}");
             Console.WriteLine($"  tutorial note: {scene.Notes.CurrentText ?? "(none left)"}");
-            foreach (var posted in AkSoundEngine.Posted.Skip(s_soundsShown))
+            foreach (var posted in AkSoundEngine.Posted.Skip(_soundsShown))
             {
-                Console.WriteLine($"  sound: {posted.EventName} on {posted.ObjectName} [{string.Join(", ", posted.Switches.Select(s => s.Key + "=" + s.Value))}]");
+                Console.WriteLine($"  sound: {posted.EventName} on {posted.ObjectName} [{string.Join(", ", posted.Switches.Select(p_switch => p_switch.Key + "=" + p_switch.Value))}]");
             }
-            s_soundsShown = AkSoundEngine.Posted.Count;
+            _soundsShown = AkSoundEngine.Posted.Count;
             Console.WriteLine($"  events: moved {scene.MovedCount}, jumped {scene.JumpedCount}, grounded {scene.GroundedCount}, fall damage [{string.Join(", ", scene.FallDamages.Select(N))}], " +
                 $"lean zeroed {scene.LeanZeroedCount}, move type changed {scene.MoveTypeChangedCount}");
         }

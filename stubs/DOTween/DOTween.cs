@@ -18,21 +18,21 @@ namespace DG.Tweening
         public object target;
         public TweenCallback onComplete;
         public TweenCallback onKill;
-        internal float m_Duration;
-        internal float m_Elapsed;
-        internal DOSetter<float> m_Apply;
+        internal float _duration;
+        internal float _elapsed;
+        internal DOSetter<float> _apply;
 
         public void Kill()
         {
-            if (DOTween.s_tweens.Remove(this)) onKill?.Invoke();
+            if (DOTween._tweens.Remove(this)) onKill?.Invoke();
         }
 
         /// <summary>Sets the value; at the duration the end value, then completes.</summary>
         internal void Step(float p_deltaTime)
         {
-            m_Elapsed += p_deltaTime;
-            float t = m_Elapsed >= m_Duration - 1e-4f ? 1f : m_Elapsed / m_Duration;
-            m_Apply(t);
+            _elapsed += p_deltaTime;
+            float t = _elapsed >= _duration - 1e-4f ? 1f : _elapsed / _duration;
+            _apply(t);
             if (t < 1f) return;
             onComplete?.Invoke();
             Kill();
@@ -43,36 +43,36 @@ namespace DG.Tweening
 
     public static class DOTween
     {
-        internal static readonly List<Tween> s_tweens = new List<Tween>();
+        internal static readonly List<Tween> _tweens = new List<Tween>();
 
         /// <summary>A linear tween of a float from its value now to the end value.</summary>
         public static Tweener To(DOGetter<float> p_getter, DOSetter<float> p_setter, float p_endValue, float p_duration)
         {
             float start = p_getter();
-            var tween = new Tweener { m_Duration = p_duration, m_Apply = t => p_setter(start + (p_endValue - start) * t) };
-            s_tweens.Add(tween);
+            var tween = new Tweener { _duration = p_duration, _apply = p_fraction => p_setter(start + (p_endValue - start) * p_fraction) };
+            _tweens.Add(tween);
             return tween;
         }
 
         /// <summary>Kills the tweens of that target; returns how many.</summary>
         public static int Kill(object p_target)
         {
-            Tween[] killed = s_tweens.Where(t => t.target == p_target).ToArray();
+            Tween[] killed = _tweens.Where(p_tween => p_tween.target == p_target).ToArray();
             foreach (Tween tween in killed) tween.Kill();
             return killed.Length;
         }
 
         public static void KillAll()
         {
-            foreach (Tween tween in s_tweens.ToArray()) tween.Kill();
+            foreach (Tween tween in _tweens.ToArray()) tween.Kill();
         }
 
         /// <summary>Advances the running tweens; one made or killed meanwhile waits or is skipped.</summary>
         public static void Update(float p_deltaTime)
         {
-            foreach (Tween tween in s_tweens.ToArray())
+            foreach (Tween tween in _tweens.ToArray())
             {
-                if (s_tweens.Contains(tween)) tween.Step(p_deltaTime);
+                if (_tweens.Contains(tween)) tween.Step(p_deltaTime);
             }
         }
     }
@@ -90,10 +90,10 @@ namespace DG.Tweening
     public static class ShortcutExtensions
     {
         public static Tweener DOLocalMoveY(this Transform p_target, float p_endValue, float p_duration) => On(p_target,
-            DOTween.To(() => p_target.localPosition.y, y => p_target.localPosition = new Vector3(p_target.localPosition.x, y, p_target.localPosition.z), p_endValue, p_duration));
+            DOTween.To(() => p_target.localPosition.y, p_y => p_target.localPosition = new Vector3(p_target.localPosition.x, p_y, p_target.localPosition.z), p_endValue, p_duration));
 
         public static Tweener DOFade(this CanvasGroup p_target, float p_endValue, float p_duration) =>
-            On(p_target, DOTween.To(() => p_target.alpha, a => p_target.alpha = a, p_endValue, p_duration));
+            On(p_target, DOTween.To(() => p_target.alpha, p_alpha => p_target.alpha = p_alpha, p_endValue, p_duration));
 
         public static int DOKill(this Component p_target) => DOTween.Kill(p_target);
 

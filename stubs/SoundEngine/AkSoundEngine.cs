@@ -8,22 +8,22 @@ public static class AkSoundEngine
     /// <summary>An event posted on an object, with that object's switch values at the time.</summary>
     public record PostedEvent(string EventName, string ObjectName, IReadOnlyDictionary<string, string> Switches);
 
-    private static readonly Dictionary<GameObject, Dictionary<string, string>> s_switches = new Dictionary<GameObject, Dictionary<string, string>>();
-    private static readonly List<PostedEvent> s_posted = new List<PostedEvent>();
+    private static readonly Dictionary<GameObject, Dictionary<string, string>> _switches = new Dictionary<GameObject, Dictionary<string, string>>();
+    private static readonly List<PostedEvent> _posted = new List<PostedEvent>();
 
-    public static IReadOnlyList<PostedEvent> Posted => s_posted;
+    public static IReadOnlyList<PostedEvent> Posted => _posted;
 
     public static void SetSwitch(string p_group, string p_state, GameObject p_object) => Switches(p_object)[p_group] = p_state;
 
     public static void PostEvent(string p_eventName, GameObject p_object) =>
-        s_posted.Add(new PostedEvent(p_eventName, p_object.name, new Dictionary<string, string>(Switches(p_object))));
+        _posted.Add(new PostedEvent(p_eventName, p_object.name, new Dictionary<string, string>(Switches(p_object))));
 
     public static void Reset()
     {
-        s_switches.Clear();
-        s_posted.Clear();
+        _switches.Clear();
+        _posted.Clear();
     }
 
     private static Dictionary<string, string> Switches(GameObject p_object) =>
-        s_switches.TryGetValue(p_object, out var switches) ? switches : s_switches[p_object] = new Dictionary<string, string>();
+        _switches.TryGetValue(p_object, out var switches) ? switches : _switches[p_object] = new Dictionary<string, string>();
 }

@@ -27,13 +27,13 @@ namespace UnityEngine.AI
         /// The nearest walkable top (not a character controller, at most 45° steep) on a vertical
         /// line through the point, within maxDistance above or below it. Every area is walkable.
         /// </summary>
-        public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, int areaMask)
+        public static bool SamplePosition(Vector3 p_sourcePosition, out NavMeshHit p_hit, float p_maxDistance, int p_areaMask)
         {
-            RaycastHit top = Physics.CastAll(sourcePosition + Vector3.up * maxDistance, Vector3.down, 0f, 2f * maxDistance, Physics.DefaultRaycastLayers)
-                .Where(h => h.collider is not CharacterController && Vector3.Angle(h.normal, Vector3.up) <= 45f)
-                .OrderBy(h => Vector3.Distance(h.point, sourcePosition)).FirstOrDefault();
-            hit = new NavMeshHit { position = top.point, hit = top.collider != null };
-            return hit.hit;
+            RaycastHit top = Physics.CastAll(p_sourcePosition + Vector3.up * p_maxDistance, Vector3.down, 0f, 2f * p_maxDistance, Physics.DefaultRaycastLayers)
+                .Where(p_candidate => p_candidate.collider is not CharacterController && Vector3.Angle(p_candidate.normal, Vector3.up) <= 45f)
+                .OrderBy(p_candidate => Vector3.Distance(p_candidate.point, p_sourcePosition)).FirstOrDefault();
+            p_hit = new NavMeshHit { position = top.point, hit = top.collider != null };
+            return p_hit.hit;
         }
     }
 

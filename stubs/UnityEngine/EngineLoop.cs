@@ -15,22 +15,22 @@ namespace UnityEngine
     /// </summary>
     public static class EngineLoop
     {
-        private static readonly List<GameObject> s_objects = new List<GameObject>();
-        private static readonly Dictionary<(Type, string), MethodInfo> s_messages = new Dictionary<(Type, string), MethodInfo>();
+        private static readonly List<GameObject> _objects = new List<GameObject>();
+        private static readonly Dictionary<(Type, string), MethodInfo> _messages = new Dictionary<(Type, string), MethodInfo>();
 
-        public static IReadOnlyList<GameObject> Objects => s_objects;
+        public static IReadOnlyList<GameObject> Objects => _objects;
         public static int FrameCount { get; private set; }
 
-        internal static void Register(GameObject p_object) => s_objects.Add(p_object);
-        internal static void Unregister(GameObject p_object) => s_objects.Remove(p_object);
+        internal static void Register(GameObject p_object) => _objects.Add(p_object);
+        internal static void Unregister(GameObject p_object) => _objects.Remove(p_object);
 
         /// <summary>Every component of type T on a loaded object.</summary>
-        public static IEnumerable<T> FindAll<T>() => s_objects.ToArray().SelectMany(o => o.GetComponents<T>());
+        public static IEnumerable<T> FindAll<T>() => _objects.ToArray().SelectMany(p_gameObject => p_gameObject.GetComponents<T>());
 
         /// <summary>Unloads everything, as when a new scene is opened alone.</summary>
         public static void Reset()
         {
-            s_objects.Clear();
+            _objects.Clear();
             FrameCount = 0;
             Time.time = 0f;
             Time.deltaTime = 0f;
@@ -47,14 +47,14 @@ namespace UnityEngine
             Time.time += p_deltaTime;
             FrameCount++;
 
-            foreach (MonoBehaviour behaviour in FindAll<MonoBehaviour>().Where(b => !b.m_Awoken))
+            foreach (MonoBehaviour behaviour in FindAll<MonoBehaviour>().Where(p_behaviour => !p_behaviour._awoken))
             {
-                behaviour.m_Awoken = true;
+                behaviour._awoken = true;
                 SendMessage(behaviour, "Awake");
             }
-            foreach (MonoBehaviour behaviour in Live().Where(b => !b.m_Started))
+            foreach (MonoBehaviour behaviour in Live().Where(p_behaviour => !p_behaviour._started))
             {
-                behaviour.m_Started = true;
+                behaviour._started = true;
                 SendMessage(behaviour, "Start");
             }
 
@@ -68,20 +68,20 @@ namespace UnityEngine
             InputSystem.InputSystem.EndFrame();
         }
 
-        private static IEnumerable<MonoBehaviour> Live() => FindAll<MonoBehaviour>().Where(b => b.enabled && b.m_Awoken).ToArray();
+        private static IEnumerable<MonoBehaviour> Live() => FindAll<MonoBehaviour>().Where(p_behaviour => p_behaviour.enabled && p_behaviour._awoken).ToArray();
 
         /// <summary>Calls the named method, public or not, declared anywhere in the behaviour's class chain.</summary>
         internal static void SendMessage(MonoBehaviour p_behaviour, string p_methodName, object p_value = null)
         {
             Type type = p_behaviour.GetType();
-            if (!s_messages.TryGetValue((type, p_methodName), out MethodInfo method))
+            if (!_messages.TryGetValue((type, p_methodName), out MethodInfo method))
             {
                 for (Type t = type; method == null && t != typeof(MonoBehaviour); t = t.BaseType)
                 {
                     method = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-                        .FirstOrDefault(m => m.Name == p_methodName && m.GetParameters().Length <= 1);
+                        .FirstOrDefault(p_method => p_method.Name == p_methodName && p_method.GetParameters().Length <= 1);
                 }
-                s_messages[(type, p_methodName)] = method;
+                _messages[(type, p_methodName)] = method;
             }
             if (method == null) return;
             try

@@ -40,14 +40,14 @@ namespace UnityEngine.InputSystem
         /// <summary>Starts from 0: a control still held is performed at the next input update.</summary>
         public void Enable()
         {
-            if (!InputSystem.s_actions.Contains(this)) InputSystem.s_actions.Add(this);
+            if (!InputSystem._actions.Contains(this)) InputSystem._actions.Add(this);
             _value = 0f;
         }
 
         /// <summary>Cancels the action if it is in progress.</summary>
         public void Disable()
         {
-            InputSystem.s_actions.Remove(this);
+            InputSystem._actions.Remove(this);
             if (_value == 0f) return;
             _value = 0f;
             canceled?.Invoke(new CallbackContext(_value));
@@ -57,14 +57,14 @@ namespace UnityEngine.InputSystem
 
         /// <summary>Each binding's key names, "W" or "Q/E" for an axis, joined by " | ".</summary>
         public string GetBindingDisplayString(InputBinding.DisplayStringOptions p_options = 0) =>
-            string.Join(" | ", _bindings.Select(b => b.Negative == null ? KeyName(b.Positive) : KeyName(b.Negative) + "/" + KeyName(b.Positive)));
+            string.Join(" | ", _bindings.Select(p_binding => p_binding.Negative == null ? KeyName(p_binding.Positive) : KeyName(p_binding.Negative) + "/" + KeyName(p_binding.Positive)));
 
         /// <summary>The path's last part in capitalised words: "leftShift" gives "Left Shift".</summary>
         private static string KeyName(string p_path) =>
-            string.Concat(p_path.Substring(p_path.LastIndexOf('/') + 1).Select((c, i) => i == 0 ? char.ToUpper(c).ToString() : char.IsUpper(c) ? " " + c : c.ToString()));
+            string.Concat(p_path.Substring(p_path.LastIndexOf('/') + 1).Select((p_char, p_index) => p_index == 0 ? char.ToUpper(p_char).ToString() : char.IsUpper(p_char) ? " " + p_char : p_char.ToString()));
 
         /// <summary>The binding whose value is the largest in size.</summary>
-        private float Read() => _bindings.Select(b => InputSystem.Read(b.Positive) - InputSystem.Read(b.Negative)).OrderByDescending(Math.Abs).FirstOrDefault();
+        private float Read() => _bindings.Select(p_binding => InputSystem.Read(p_binding.Positive) - InputSystem.Read(p_binding.Negative)).OrderByDescending(Math.Abs).FirstOrDefault();
 
         /// <summary>Performed on a change to or between non-zero values, canceled on a change to 0.</summary>
         internal void Refresh()
@@ -101,8 +101,8 @@ namespace UnityEngine.InputSystem
     /// <summary>The keyboard and mouse, as control paths the host sets.</summary>
     public static class InputSystem
     {
-        private static readonly Dictionary<string, float> s_controls = new Dictionary<string, float>();
-        internal static readonly List<InputAction> s_actions = new List<InputAction>();
+        private static readonly Dictionary<string, float> _controls = new Dictionary<string, float>();
+        internal static readonly List<InputAction> _actions = new List<InputAction>();
 
         public static void Press(string p_path) => SetControl(p_path, 1f);
         public static void Release(string p_path) => SetControl(p_path, 0f);
@@ -110,28 +110,28 @@ namespace UnityEngine.InputSystem
         /// <summary>Sets a control and at once updates the enabled actions, raising their events.</summary>
         public static void SetControl(string p_path, float p_value)
         {
-            s_controls[p_path] = p_value;
+            _controls[p_path] = p_value;
             Update();
         }
 
         /// <summary>The input update before the frame's Update: each enabled action takes up the controls.</summary>
         public static void Update()
         {
-            foreach (InputAction action in s_actions.ToArray()) action.Refresh();
+            foreach (InputAction action in _actions.ToArray()) action.Refresh();
         }
 
-        internal static float Read(string p_path) => p_path != null && s_controls.TryGetValue(p_path, out float value) ? value : 0f;
+        internal static float Read(string p_path) => p_path != null && _controls.TryGetValue(p_path, out float value) ? value : 0f;
 
         /// <summary>The mouse stops: its delta controls go back to 0.</summary>
         public static void EndFrame()
         {
-            foreach (string path in s_controls.Keys.Where(p => p.StartsWith("<Mouse>/delta") && s_controls[p] != 0f).ToArray()) SetControl(path, 0f);
+            foreach (string path in _controls.Keys.Where(p_path => p_path.StartsWith("<Mouse>/delta") && _controls[p_path] != 0f).ToArray()) SetControl(path, 0f);
         }
 
         public static void Reset()
         {
-            s_controls.Clear();
-            s_actions.Clear();
+            _controls.Clear();
+            _actions.Clear();
         }
     }
 }

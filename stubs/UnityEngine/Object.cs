@@ -43,7 +43,7 @@ namespace UnityEngine
             transform = p_components.Contains(typeof(RectTransform)) ? new RectTransform() : new Transform();
             Attach(transform);
             EngineLoop.Register(this);
-            foreach (Type type in p_components.Where(t => !typeof(Transform).IsAssignableFrom(t))) AddComponent(type);
+            foreach (Type type in p_components.Where(p_type => !typeof(Transform).IsAssignableFrom(p_type))) AddComponent(type);
         }
 
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
@@ -89,7 +89,7 @@ namespace UnityEngine
             foreach (MonoBehaviour behaviour in GetComponents<MonoBehaviour>()) EngineLoop.SendMessage(behaviour, p_methodName, p_value);
         }
 
-        public static GameObject Find(string p_name) => EngineLoop.Objects.FirstOrDefault(o => o.name == p_name);
+        public static GameObject Find(string p_name) => EngineLoop.Objects.FirstOrDefault(p_gameObject => p_gameObject.name == p_name);
     }
 
     public class Component : Object
@@ -108,8 +108,8 @@ namespace UnityEngine
 
     public class MonoBehaviour : Behaviour
     {
-        internal bool m_Awoken;
-        internal bool m_Started;
+        internal bool _awoken;
+        internal bool _started;
     }
 
     public class Transform : Component

@@ -110,7 +110,7 @@ namespace UnityEngine
             get
             {
                 Quaternion r = transform.rotation;
-                static Vector3 Abs(Vector3 v) => new Vector3(Mathf.Abs(v.x), Mathf.Abs(v.y), Mathf.Abs(v.z));
+                static Vector3 Abs(Vector3 p_v) => new Vector3(Mathf.Abs(p_v.x), Mathf.Abs(p_v.y), Mathf.Abs(p_v.z));
                 return new Bounds(WorldCenter, Abs(r * new Vector3(size.x, 0, 0)) + Abs(r * new Vector3(0, size.y, 0)) + Abs(r * new Vector3(0, 0, size.z)));
             }
         }
@@ -188,7 +188,7 @@ namespace UnityEngine
             if (length < 1e-6f) return;
             Vector3 direction = p_motion / length, axis = Vector3.up * Mathf.Max(0f, height / 2f - radius);
             float minUp = Mathf.Cos(slopeLimit * Mathf.Deg2Rad);
-            Collider[] others = EngineLoop.FindAll<Collider>().Where(c => c.enabled && c.gameObject != gameObject).ToArray();
+            Collider[] others = EngineLoop.FindAll<Collider>().Where(p_collider => p_collider.enabled && p_collider.gameObject != gameObject).ToArray();
             var touched = new Dictionary<Collider, ControllerColliderHit>();
             int steps = (int)(length / (radius / 2f)) + 1;
             for (int i = 0; i < steps; i++)
@@ -256,17 +256,17 @@ namespace UnityEngine
         /// <summary>Every layer but "Ignore Raycast".</summary>
         public static int DefaultRaycastLayers => ~(1 << LayerMask.NameToLayer("Ignore Raycast"));
 
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity) =>
-            Raycast(origin, direction, out hitInfo, maxDistance, DefaultRaycastLayers);
+        public static bool Raycast(Vector3 p_origin, Vector3 p_direction, out RaycastHit p_hitInfo, float p_maxDistance = float.PositiveInfinity) =>
+            Raycast(p_origin, p_direction, out p_hitInfo, p_maxDistance, DefaultRaycastLayers);
 
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask) =>
-            Nearest(CastAll(origin, direction, 0f, maxDistance, layerMask), out hitInfo);
+        public static bool Raycast(Vector3 p_origin, Vector3 p_direction, out RaycastHit p_hitInfo, float p_maxDistance, int p_layerMask) =>
+            Nearest(CastAll(p_origin, p_direction, 0f, p_maxDistance, p_layerMask), out p_hitInfo);
 
-        public static bool SphereCast(Ray ray, float radius, out RaycastHit hitInfo, float distance, int layerMask) =>
-            Nearest(CastAll(ray.origin, ray.direction, radius, distance, layerMask), out hitInfo);
+        public static bool SphereCast(Ray p_ray, float p_radius, out RaycastHit p_hitInfo, float distance, int p_layerMask) =>
+            Nearest(CastAll(p_ray.origin, p_ray.direction, p_radius, distance, p_layerMask), out p_hitInfo);
 
-        public static RaycastHit[] SphereCastAll(Ray ray, float radius, float maxDistance, int layerMask) =>
-            CastAll(ray.origin, ray.direction, radius, maxDistance, layerMask).ToArray();
+        public static RaycastHit[] SphereCastAll(Ray p_ray, float p_radius, float p_maxDistance, int p_layerMask) =>
+            CastAll(p_ray.origin, p_ray.direction, p_radius, p_maxDistance, p_layerMask).ToArray();
 
         /// <summary>Nothing to do: casts read the transforms as they are.</summary>
         public static void SyncTransforms() { }
@@ -284,7 +284,7 @@ namespace UnityEngine
 
         private static bool Nearest(IEnumerable<RaycastHit> p_hits, out RaycastHit p_hit)
         {
-            p_hit = p_hits.OrderBy(h => h.distance).FirstOrDefault();
+            p_hit = p_hits.OrderBy(p_candidate => p_candidate.distance).FirstOrDefault();
             return p_hit.collider != null;
         }
     }

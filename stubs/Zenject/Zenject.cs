@@ -34,15 +34,15 @@ namespace Zenject
 
         public void BindInstance<T>(T p_instance) => Bind<T>().FromInstance(p_instance);
 
-        internal bool HasBinding(Type p_type) => _bindings.Any(b => b.m_Contract == p_type);
+        internal bool HasBinding(Type p_type) => _bindings.Any(p_binder => p_binder._contract == p_type);
 
         internal object Resolve(Type p_type) =>
-            (_bindings.FirstOrDefault(b => b.m_Contract == p_type) ?? throw new InvalidOperationException("Nothing bound to " + p_type)).Get();
+            (_bindings.FirstOrDefault(p_binder => p_binder._contract == p_type) ?? throw new InvalidOperationException("Nothing bound to " + p_type)).Get();
 
         /// <summary>Builds every NonLazy binding, in the order they were bound.</summary>
         public void BuildNonLazy()
         {
-            foreach (Binder binder in _bindings.Where(b => b.m_NonLazy).ToArray()) binder.Get();
+            foreach (Binder binder in _bindings.Where(p_binder => p_binder._nonLazy).ToArray()) binder.Get();
         }
     }
 
@@ -55,19 +55,19 @@ namespace Zenject
         private object _instance;
         private bool _made;
         private bool _single;
-        internal readonly Type m_Contract;
-        internal bool m_NonLazy;
+        internal readonly Type _contract;
+        internal bool _nonLazy;
 
         internal Binder(DiContainer p_container, Type p_contract)
         {
             _container = p_container;
-            m_Contract = _concrete = p_contract;
+            _contract = _concrete = p_contract;
         }
 
         public Binder To<U>() { _concrete = typeof(U); return this; }
         public Binder AsSingle() { _single = true; return this; }
         public Binder WithArguments(params object[] p_arguments) { _arguments = p_arguments; return this; }
-        public Binder NonLazy() { m_NonLazy = true; return this; }
+        public Binder NonLazy() { _nonLazy = true; return this; }
         public Binder FromInstance(object p_instance) { _instance = p_instance; _made = true; return this; }
 
         internal object Get()
@@ -85,13 +85,13 @@ namespace Zenject
         private object Build()
         {
             ConstructorInfo constructor = _concrete.GetConstructors(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-                .OrderByDescending(c => c.GetParameters().Length).First();
+                .OrderByDescending(p_constructor => p_constructor.GetParameters().Length).First();
             var unused = _arguments.ToList();
-            object[] values = constructor.GetParameters().Select(p =>
+            object[] values = constructor.GetParameters().Select(p_parameter =>
             {
-                int i = unused.FindIndex(p.ParameterType.IsInstanceOfType);
-                if (i < 0 && !_container.HasBinding(p.ParameterType)) i = unused.IndexOf(null);
-                if (i < 0) return _container.Resolve(p.ParameterType);
+                int i = unused.FindIndex(p_parameter.ParameterType.IsInstanceOfType);
+                if (i < 0 && !_container.HasBinding(p_parameter.ParameterType)) i = unused.IndexOf(null);
+                if (i < 0) return _container.Resolve(p_parameter.ParameterType);
                 object value = unused[i];
                 unused.RemoveAt(i);
                 return value;
