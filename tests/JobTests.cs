@@ -64,6 +64,13 @@ namespace Tests
             _scene.Frames(40);
             Assert.Equal(MoveSpeed.Walk, _scene.Movement.Speed);
             Assert.Equal(4f * 0.4f, _scene.Movement.SpeedModifier, 2);
+
+            _scene.Release("w");
+            _scene.Tap("leftAlt");
+            _scene.Frames(20);
+            _scene.Press("d");
+            Hold("w", 50);
+            Assert.Equal(4f, _scene.Movement.SpeedModifier, 2);
         }
 
         [Fact]

@@ -15,7 +15,8 @@ namespace ElleLia.VF.Movement.Logic
         #region Properties
 
         /// <summary>
-        /// Shared across all AI instances, so each new agent gets the next avoidance priority.
+        /// Shared across all AI instances, so each new agent gets the next avoidance priority,
+        /// wrapping within the agent's 0-99 range.
         /// </summary>
         private static int _priority = 0;
         /// <summary>
@@ -110,7 +111,7 @@ namespace ElleLia.VF.Movement.Logic
             if (_agent == null) _agent = Container.GameObject.AddComponent<NavMeshAgent>();
 
             // Priority is important to avoid AI stuck
-            _agent.avoidancePriority = _priority++;
+            _agent.avoidancePriority = _priority++ % 100;
 
             // Without auto braking the agent keeps full speed to the end, matching the locomotion
             // animation.
@@ -135,8 +136,12 @@ namespace ElleLia.VF.Movement.Logic
             {
                 _interruptTimer -= Time.deltaTime;
                 // Movement animation and agent come back only when the timer runs out, not on each
-                // tick.
-                if (_interruptTimer <= 0) StartAnimatorMovement();
+                // tick; the disabled agent lost its path, so a position move gets its target back.
+                if (_interruptTimer <= 0)
+                {
+                    StartAnimatorMovement();
+                    if (_movementType == MovementType.Position) _agent.destination = _tempDestination;
+                }
                 return;
             }
 
@@ -253,14 +258,19 @@ namespace ElleLia.VF.Movement.Logic
                 p_targetPosition, out NavMeshHit meshHit, 12f, _agent.areaMask) &&
                 Vector3.Distance(_transform.position, meshHit.position) <= 2 * _agent.radius)
             {
+                // Warp needs an enabled agent; the warp is the arrival.
+                SwitchNavMeshComponents(p_enableAgent: true);
                 SetPosition(meshHit.position);
+                IsReached = true;
+                OnEndMoving();
                 return;
             }
 
             _movementType = MovementType.Position;
 
             OnStartMoving();
-            _agent.destination = p_targetPosition;
+            // Kept so the end of an interrupt can restore the target.
+            _agent.destination = _tempDestination = p_targetPosition;
         }
 
         #endregion

@@ -587,11 +587,11 @@ namespace ElleLia.VF.Movement.Logic
             
             // Outside a 0.1 band around the target, speed eases from the current horizontal
             // velocity toward target * input magnitude and is rounded to 3 decimals. Inside the
-            // band, it snaps to the target. Input magnitude can exceed 1 for diagonals, but
-            // direction is normalised later.
+            // band, it snaps to the target. Input magnitude is capped at 1, so diagonals are no
+            // faster; direction is normalised later.
             if (velocity < totalSpeed - deltaFloat || velocity > totalSpeed + deltaFloat) 
             {
-                _speedModifier = Mathf.Lerp(velocity, totalSpeed * _moveVector.magnitude, Time.deltaTime * _sceneConfig.SpeedChangeRate);
+                _speedModifier = Mathf.Lerp(velocity, totalSpeed * Mathf.Clamp01(_moveVector.magnitude), Time.deltaTime * _sceneConfig.SpeedChangeRate);
                 _speedModifier = Mathf.Round(_speedModifier * 1000) / 1000;
             }
 
@@ -1103,11 +1103,12 @@ namespace ElleLia.VF.Movement.Logic
             _cameraHolder.DOLocalMoveY(waypoint1, curve.keys[1].time).onComplete += () =>
             {
                 // Jump is deferred to the end of the dip tween and rechecks CanJump, because the
-                // state may have changed during the dip. Stamina is removed even if Jump returns
-                // early.
+                // state may have changed during the dip. A refused jump costs no stamina and plays
+                // nothing.
+                _cameraHolder.DOLocalMoveY(waypoint2, curve.keys[2].time - curve.keys[1].time);
+                if (!CanJump) return;
                 Jump();
                 _staminaPoints.RemoveValue(cost);
-                _cameraHolder.DOLocalMoveY(waypoint2, curve.keys[2].time - curve.keys[1].time);
                 AnimatorManager.Play(_sceneConfig.JumpStartAnim, new AnimationPlayConfiguration(){ PlayMode = PlayMode.Single });
                 AnimatorManager.Play(_sceneConfig.JumpLoopAnim, new AnimationPlayConfiguration(){ PlayMode = PlayMode.Looping });
             };

@@ -58,6 +58,17 @@ namespace UnityEngine.AI
         public OffMeshLinkData currentOffMeshLinkData => default;
         public NavMeshPathStatus pathStatus { get; private set; }
 
+        /// <summary>A disabled agent drops its path.</summary>
+        public override bool enabled
+        {
+            get => base.enabled;
+            set
+            {
+                base.enabled = value;
+                if (!value) ResetPath();
+            }
+        }
+
         /// <summary>Set: a straight path to the nav mesh point under the value, or an invalid path. Get: the position without a path.</summary>
         public Vector3 destination
         {

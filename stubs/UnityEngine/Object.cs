@@ -103,7 +103,7 @@ namespace UnityEngine
 
     public class Behaviour : Component
     {
-        public bool enabled { get; set; } = true;
+        public virtual bool enabled { get; set; } = true;
     }
 
     public class MonoBehaviour : Behaviour
