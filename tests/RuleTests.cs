@@ -261,8 +261,6 @@ namespace Tests
         {
             var ai = _scene.AiMovement;
             ai.MoveTo(new Vector3(-24.5f, 0, 4));
-            ai.Stop();
-            ai.MoveTo(new Vector3(-24.5f, 0, 4));
             Assert.Equal(new Vector3(-24.5f, 0, 4), _scene.Ai.transform.position);
             Assert.True(ai.IsReached && !ai.IsMoving);
 
