@@ -249,7 +249,7 @@ namespace Example
             Notes = scene.GetElement<TutorialNotesSceneManager>(false);
             Hud = scene.GetElement<HUDSceneManager>(false);
             Save = scene.GetElement<ISaveSceneManager>(false);
-            Stamina = project.Player.GetElement<IStatisticsObjectManager>(false).GetExhaustibleStatistic(new ElleLia.Helpers.UintID(0x30002));
+            Stamina = project.Player.GetElement<IStatisticsObjectManager>(false).GetExhaustibleStatistic(new ElleLia.Helpers.UintID(ElleLia.VF.Movement.Data.MovementSceneConfigSO.STAMINA_POINTS_STAT_ID));
 
             Movement.OnMoved += _ => MovedCount++;
             Movement.OnJumped += () => JumpedCount++;

@@ -242,8 +242,8 @@ namespace ElleLia.VF.Movement.Logic
             _statisticsManager = Container.GetElement<IStatisticsObjectManager>(true);
             // Statistic IDs are fixed numeric keys shared with the statistics system and must
             // match its registry.
-            _moveSpeedStat = _statisticsManager.GetStatistic(new UintID(196608));
-            _jumpHeightStat = _statisticsManager.GetStatistic(new UintID(196609));
+            _moveSpeedStat = _statisticsManager.GetStatistic(new UintID(MovementSceneConfigSO.MOVE_SPEED_STAT_ID));
+            _jumpHeightStat = _statisticsManager.GetStatistic(new UintID(MovementSceneConfigSO.JUMP_HEIGHT_STAT_ID));
             
             _jumpTimeoutDelta = _sceneConfig.JumpTimeout;
             _fallTimeoutDelta = _sceneConfig.FallTimeout;
@@ -265,9 +265,9 @@ namespace ElleLia.VF.Movement.Logic
             Cursor.lockState = CursorLockMode.Locked; // locked;
             Cursor.visible = false;
             
-            _staminaPoints = _statisticsManager.GetExhaustibleStatistic(new UintID(196610));
-            _sprintCostStat = _statisticsManager.GetStatistic(new UintID(196632));
-            _jumpCostStat = _statisticsManager.GetStatistic(new UintID(196631));
+            _staminaPoints = _statisticsManager.GetExhaustibleStatistic(new UintID(MovementSceneConfigSO.STAMINA_POINTS_STAT_ID));
+            _sprintCostStat = _statisticsManager.GetStatistic(new UintID(MovementSceneConfigSO.SPRINT_COST_STAT_ID));
+            _jumpCostStat = _statisticsManager.GetStatistic(new UintID(MovementSceneConfigSO.JUMP_COST_STAT_ID));
         
             _inputSceneManager.GameplayInputLayout.MouseX.OnPerformed += MouseXCommandHandler;
             _inputSceneManager.GameplayInputLayout.MouseY.OnPerformed += MouseYCommandHandler;
