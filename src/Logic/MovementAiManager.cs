@@ -66,7 +66,7 @@ namespace ElleLia.VF.Movement.Logic
         /// <summary>
         /// Positive timer means movement is suspended until it counts down to zero.
         /// </summary>
-        private bool _isInterrupted => _interruptTimer > 0;
+        private bool IsInterrupted => _interruptTimer > 0;
         private float _interruptTimer;
 
         #endregion
@@ -132,7 +132,7 @@ namespace ElleLia.VF.Movement.Logic
             if (IsPaused) return;
 
             // If interrput stop all tick
-            if (_isInterrupted)
+            if (IsInterrupted)
             {
                 _interruptTimer -= Time.deltaTime;
                 // Movement animation and agent come back only when the timer runs out, not on each
@@ -345,8 +345,8 @@ namespace ElleLia.VF.Movement.Logic
             // Manage off mesh links
             if (_agent.isOnOffMeshLink && !_wasOnLink)
             {
-                OffMeshLinkData _endpoint = _agent.currentOffMeshLinkData;
-                Container.GameObject.transform.position = _endpoint.endPos;
+                OffMeshLinkData endpoint = _agent.currentOffMeshLinkData;
+                Container.GameObject.transform.position = endpoint.endPos;
                 _agent.CompleteOffMeshLink();
                 _wasOnLink = true;
             }

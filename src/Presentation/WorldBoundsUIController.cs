@@ -44,13 +44,13 @@ namespace ElleLia.VF.Movement.Presentation
             // the warning and timer as they are.
             if (_movementManager.IsMoving || _movementManager.MoveInput.magnitude > 0)
             {
-                Transform _character = _movementManager.Container.GameObject.transform;
-                Vector2 _inputDirection = _movementManager.MoveVector;
+                Transform character = _movementManager.Container.GameObject.transform;
+                Vector2 inputDirection = _movementManager.MoveVector;
 
-                Vector3 rayOrigin = _character.position;
+                Vector3 rayOrigin = character.position;
                 // The ray follows the input direction in the character's local frame. Diagonal
                 // input gives a non-normalized direction, which the raycast normalizes.
-                Vector3 rayDirection = (_character.right * _inputDirection.x) + (_character.forward * _inputDirection.y);
+                Vector3 rayDirection = (character.right * inputDirection.x) + (character.forward * inputDirection.y);
 
                 // Only colliders on the "World_Bounds" layer count, and tags then choose the
                 // message. Any tag other than the two named ones gets the default text.
