@@ -583,13 +583,13 @@ namespace ElleLia.VF.Movement.Logic
             }
             
             float velocity = new Vector3(_characterController.velocity.x,0f, _characterController.velocity.z).magnitude;
-            float deltaFloat = 0.1f;
+            float speedTolerance = 0.1f;
             
             // Outside a 0.1 band around the target, speed eases from the current horizontal
             // velocity toward target * input magnitude and is rounded to 3 decimals. Inside the
             // band, it snaps to the target. Input magnitude is capped at 1, so diagonals are no
             // faster; direction is normalised later.
-            if (velocity < totalSpeed - deltaFloat || velocity > totalSpeed + deltaFloat) 
+            if (velocity < totalSpeed - speedTolerance || velocity > totalSpeed + speedTolerance) 
             {
                 _speedModifier = Mathf.Lerp(velocity, totalSpeed * Mathf.Clamp01(_moveVector.magnitude), Time.deltaTime * _sceneConfig.SpeedChangeRate);
                 _speedModifier = Mathf.Round(_speedModifier * 1000) / 1000;
@@ -695,17 +695,17 @@ namespace ElleLia.VF.Movement.Logic
             }
             
             _rotationX = p_rotation;
-            Vector3 eulerY = _cameraHolder.eulerAngles;
-            eulerY.x = _rotationX;
-            _cameraHolder.eulerAngles = eulerY;
+            Vector3 cameraEuler = _cameraHolder.eulerAngles;
+            cameraEuler.x = _rotationX;
+            _cameraHolder.eulerAngles = cameraEuler;
         }
 
         public void OverrideRotationY(float p_rotation)
         {
             _rotationY = p_rotation;
-            Vector3 eulerY = Container.GameObject.transform.eulerAngles;
-            eulerY.y = p_rotation;
-            Container.GameObject.transform.eulerAngles = eulerY;
+            Vector3 playerEuler = Container.GameObject.transform.eulerAngles;
+            playerEuler.y = p_rotation;
+            Container.GameObject.transform.eulerAngles = playerEuler;
         }
         
         public void OverrideRotationZ(float p_rotation)
@@ -716,9 +716,9 @@ namespace ElleLia.VF.Movement.Logic
             }
             
             _rotationZ = p_rotation;
-            Vector3 eulerY = _cameraHolder.eulerAngles;
-            eulerY.z = _rotationZ;
-            _cameraHolder.eulerAngles = eulerY;
+            Vector3 cameraEuler = _cameraHolder.eulerAngles;
+            cameraEuler.z = _rotationZ;
+            _cameraHolder.eulerAngles = cameraEuler;
         }
 
         private void Rotation()
@@ -747,9 +747,9 @@ namespace ElleLia.VF.Movement.Logic
             // Pitch is clamped to ±CameraXClamp after accumulation, so the stored value never
             // builds up beyond the limit.
             _rotationX = Mathf.Clamp(_rotationX, -_sceneConfig.CameraXClamp, _sceneConfig.CameraXClamp);
-            Vector3 y = _cameraHolder.eulerAngles;
-            y.x = _rotationX;
-            _cameraHolder.eulerAngles = y;
+            Vector3 cameraEuler = _cameraHolder.eulerAngles;
+            cameraEuler.x = _rotationX;
+            _cameraHolder.eulerAngles = cameraEuler;
         }
 
         private void Sway()
@@ -1026,9 +1026,9 @@ namespace ElleLia.VF.Movement.Logic
                     // The camera holder moves by the same amount the height changed.
                     // _isChangingCrouch stays set until the tween completes and blocks further
                     // crouch input and speed changes meanwhile.
-                    float xPremove = _cameraHolder.localPosition.y + (_characterController.height - characterHeightPrev);
+                    float standingCameraY = _cameraHolder.localPosition.y + (_characterController.height - characterHeightPrev);
                     _isChangingCrouch = true;
-                    _cameraHolder.DOLocalMoveY(xPremove, _sceneConfig.PlayerCrouchChangeTime).onComplete +=
+                    _cameraHolder.DOLocalMoveY(standingCameraY, _sceneConfig.PlayerCrouchChangeTime).onComplete +=
                         ()=>
                         {
                             _isChangingCrouch = false;
@@ -1037,9 +1037,9 @@ namespace ElleLia.VF.Movement.Logic
                     break;
                 
                 case MoveType.Crouch:
-                    float x = _cameraHolder.localPosition.y - (characterHeightPrev - _characterController.height);
+                    float crouchingCameraY = _cameraHolder.localPosition.y - (characterHeightPrev - _characterController.height);
                     _isChangingCrouch = true;
-                    _cameraHolder.DOLocalMoveY(x, _sceneConfig.PlayerCrouchChangeTime).onComplete +=
+                    _cameraHolder.DOLocalMoveY(crouchingCameraY, _sceneConfig.PlayerCrouchChangeTime).onComplete +=
                         ()=>
                     {
                         _isChangingCrouch = false;
@@ -1140,8 +1140,8 @@ namespace ElleLia.VF.Movement.Logic
             _isJumping = false;
             
             var curve = _sceneConfig.JumpEffectCurve;
-            float waypoint2 = _cameraHolderStartY + curve.keys[3].value;
-            _cameraHolder.DOLocalMoveY(waypoint2, curve.keys[3].time - curve.keys[2].time).onComplete += () =>
+            float waypoint3 = _cameraHolderStartY + curve.keys[3].value;
+            _cameraHolder.DOLocalMoveY(waypoint3, curve.keys[3].time - curve.keys[2].time).onComplete += () =>
             {
                 _cameraHolder.DOLocalMoveY(_cameraHolderStartY, curve.keys[4].time - curve.keys[3].time);
             };
